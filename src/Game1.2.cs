@@ -146,7 +146,7 @@ namespace OnARoll
                 if (!Guide.IsTrialMode)
                 {
                     Game1.loadStorage = 6;
-                    Game1.nextLevel();
+                    nextLevel();
                 }
                 return;
             }
@@ -303,7 +303,7 @@ namespace OnARoll
             }
             else if (Game1.restartLevelFlag)
             {
-                Game1.restartLevel(true);
+                restartLevel(true);
                 return;
             }
             else if (Game1.gameState == -1)
@@ -346,7 +346,7 @@ namespace OnARoll
                     }
                     if (Game1.stateB(true) || Game1.stateBack(true))
                     {
-                        Game1.performSave(true);
+                        performSave(true);
                     }
                     if (Guide.IsTrialMode)
                     {
@@ -448,7 +448,7 @@ namespace OnARoll
                 {
                     Game1.gameState = 1;
                     Game1.resetGameVariables();
-                    Game1.restartLevel(true);
+                    restartLevel(true);
                 }
             }
             else if (Game1.gameState == 1)
@@ -498,11 +498,11 @@ namespace OnARoll
                         else if (Game1.paused == 3)
                         {
                             Game1.backToTitleScreen(true);
-                            Game1.performSave(false);
+                            performSave(false);
                         }
                         else if (Game1.paused == 4)
                         {
-                            Game1.performSave(true);
+                            performSave(true);
                         }
                     }
                     if (Game1.stateBack(true, Game1.thisPlayerIndex) || Game1.stateB(true, Game1.thisPlayerIndex))
@@ -609,13 +609,13 @@ namespace OnARoll
                     {
                         // On frame 200 the level clock starts. Subtracting the time saved at the
                         // restart point makes a restart resume the timer instead of zeroing it.
-                        Game1.levelStartTime = gameTime.TotalRealTime.Ticks - Game1.restartPointTime;
+                        Game1.levelStartTime = gameTime.TotalGameTime.Ticks - Game1.restartPointTime;
                     }
                     else if (Game1.c.characterLevelEnd != 0 && Game1.levelEndTime == 0L)
                     {
                         MediaPlayer.Play(Game1.levelCompleteMusic);
                         MediaPlayer.IsRepeating = false;
-                        Game1.levelEndTime = gameTime.TotalRealTime.Ticks;
+                        Game1.levelEndTime = gameTime.TotalGameTime.Ticks;
                         Game1.calculateBonuses();
                     }
                     // The displayed star count moves one step toward the real count. It updates
@@ -655,7 +655,7 @@ namespace OnARoll
                     }
                     if (Game1.level == 17)
                     {
-                        Game1.updateEndSequence();
+                        updateEndSequence();
                     }
                     for (int i = 0; i < Game1.enemies.Length; i++)
                     {
@@ -779,11 +779,11 @@ namespace OnARoll
                     }
                     if (Game1.c.characterLevelEnd > 0)
                     {
-                        Game1.updateEndOfLevel();
+                        updateEndOfLevel();
                     }
                     else if (Game1.c.characterLoseLife > 0)
                     {
-                        Game1.updateLoseLife();
+                        updateLoseLife();
                     }
                     // Nothing here moves the character during the pause; it is updated only in
                     // live play.
@@ -795,7 +795,7 @@ namespace OnARoll
                     // level clock has started (frame 200 or later).
                     if (Game1.restartPointCounter == 50 && Game1.animationLoopCounter >= 200)
                     {
-                        Game1.restartPointTime = gameTime.TotalRealTime.Ticks - Game1.levelStartTime;
+                        Game1.restartPointTime = gameTime.TotalGameTime.Ticks - Game1.levelStartTime;
                     }
                     // The sub-tile scroll offset is used only while the view is away from both
                     // edges. At the edges it is zero so the view stays aligned.
@@ -824,7 +824,7 @@ namespace OnARoll
                 if (Game1.animationLoopCounter == 0)
                 {
                     Game1.animationLoopCounter++;
-                    Game1.performSave(false);
+                    performSave(false);
                     return;
                 }
                 if (Game1.animationLoopCounter == 1)
@@ -847,7 +847,7 @@ namespace OnARoll
                     // The save happens only if an option was changed.
                     if (Game1.optionsChanged)
                     {
-                        Game1.performSave(false);
+                        performSave(false);
                     }
                     return;
                 }

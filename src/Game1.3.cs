@@ -40,7 +40,7 @@ namespace OnARoll
                     // dimmingValue holds the alpha of this black overlay. It is fully opaque up to
                     // animationCounter 75 and falls by 10.2 per frame, so 80 gives 204 and 100 or
                     // more gives 0.
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, dimmingValue));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)dimmingValue));
 
                     //Draws the logo, character and top-left/top-right bosses
                     if (animationCounter >= 50 && animationCounter <= 1000050)
@@ -182,8 +182,8 @@ namespace OnARoll
                     // fade-out.
                     dimmingValue = 255;
                 }
-                drawText("SAVING...", 2, -999999, 250, new Color(255, 255, 255, dimmingValue), Color.Black, 1f, 0f, false);
-                drawText("Please do not turn off your console!", 1, -999999, maxPointsForEnemyKill, new Color(128, 192, 255, dimmingValue), Color.Black, 1f, 0f, false);
+                drawText("SAVING...", 2, -999999, 250, new Color(255, 255, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
+                drawText("Please do not turn off your console!", 1, -999999, maxPointsForEnemyKill, new Color(128, 192, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
             }
             else if (checkpointReached > 0)
             {
@@ -192,7 +192,7 @@ namespace OnARoll
                 else dimmingValue = Convert.ToByte(Math.Min((pauseMenuTop - checkpointReached) * 10, 255));
                 // The checkpoint banner fades in over the first frames of checkpointReached, and
                 // fades out by counting down to pauseMenuTop.
-                Color greyScale = new Color(255, 255, 255, dimmingValue);
+                Color greyScale = new Color(255, 255, 255, (int)dimmingValue);
                 //Two lines of blue tiles run across the screen
                 for (int i = -64; i < SW + tileSize; i = i + 128)
                 {
@@ -202,7 +202,7 @@ namespace OnARoll
                     spriteBatch.Draw(staticTiles[14], new Vector2(i + tileSize, 81), new Rectangle(0, 0, tileSize, 166), greyScale, 0f, Vector2.Zero, 1.0f, 0, 0f);
                     spriteBatch.Draw(staticTiles[14], new Vector2(i, SH - 285), new Rectangle(0, 0, tileSize, 166), greyScale, 0f, Vector2.Zero, 1.0f, 0, 0f);
                 }
-                drawText("CHECKPOINT REACHED", 1, -999999, 279, new Color(128, 192, 255, dimmingValue), Color.Black, 1f, 0f, false);
+                drawText("CHECKPOINT REACHED", 1, -999999, 279, new Color(128, 192, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
                 // gameProgress is 1-based here and must be at least 1 when a checkpoint shows, or
                 // the index falls below the array.
                 drawText(levelNames[gameSaveData.gameProgress - 1] + " COMPLETED!", 1, -999999, 379, greyScale, Color.Black, 1f, 0f, false);
@@ -232,7 +232,7 @@ namespace OnARoll
                 {
                     dimmingValue = 0;
                 }
-                spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, dimmingValue));
+                spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)dimmingValue));
             }
             else if (gameState == 0)
             {
@@ -260,7 +260,7 @@ namespace OnARoll
                     {
                         levelMapHide = 0;
                     }
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, levelMapHide));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)levelMapHide));
                     // The menu text uses 255 minus the title dimming alpha, so it fades in as the
                     // title brightens.
                     drawText("Press START to Play", 1, -999999, 440, new Color((byte)255, (byte)255, (byte)255, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
@@ -354,7 +354,7 @@ namespace OnARoll
                         // Fades to black for the level intro at 7 per frame, from 0 at 1000000 to
                         // full at about 1000037. The Min keeps the value inside a byte.
                         dimmingValue = Convert.ToByte(Math.Min(255, (animationLoopCounter - 1000000) * 7));
-                        spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, dimmingValue));
+                        spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)dimmingValue));
                     }
                 }
                 else
@@ -409,7 +409,7 @@ namespace OnARoll
                     {
                         levelMapHide = 0;
                     }
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, levelMapHide));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)levelMapHide));
                 }
             }
             else if (gameState == 1)
@@ -483,7 +483,7 @@ namespace OnARoll
                 //The character's base layer fading in
                 spriteBatch.Draw(characterLayer1, bossCoords, null, new Color((byte)tileSize, (byte)tileSize, (byte)tileSize, dimmingValue), 0, bossCentre, 10f, 0, 0f);
                 //The grey overlay
-                spriteBatch.Draw(characterLayer2, bossCoords, null, new Color(192, 192, 192, dimmingValue), 0, bossCentre, 10f, 0, 0f);
+                spriteBatch.Draw(characterLayer2, bossCoords, null, new Color(192, 192, 192, (int)dimmingValue), 0, bossCentre, 10f, 0, 0f);
                 //The white outline
                 spriteBatch.Draw(characterLayer3, bossCoords, null, new Color((byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)255), 0, bossCentre, 10f, 0, 0f);
                 //Drawing the Game Over text that swirls in straight ahead then slows to a stop with a jump from large to small
@@ -502,15 +502,15 @@ namespace OnARoll
                 dimmingValue = (byte)(Math.Min(255, Math.Max(0, (animationLoopCounter - 220) * 4)));
                 // The score fades in from counter 220 at 4 per frame and is fully opaque by about
                 // 284.
-                Color dimScoreColour = new Color(255, 255, 255, dimmingValue);
-                Color dimScoreBorder = new Color(0, 0, 0, dimmingValue);
+                Color dimScoreColour = new Color(255, 255, 255, (int)dimmingValue);
+                Color dimScoreBorder = new Color(0, 0, 0, (int)dimmingValue);
                 drawText("SCORE: " + score, 1, -999999, -999939, dimScoreColour, dimScoreBorder, 1f, 0f, true);
                 //Fading the screen to black before returning to main menu
                 if (animationLoopCounter >= 650)
                 {
                     // The final fade to black runs at 2 per frame from 650 and is capped at 255
                     // from 778.
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (byte)(Math.Min(255, (animationLoopCounter - 650) * 2))));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)(Math.Min(255, (animationLoopCounter - 650) * 2))));
                 }
             }
             else if (gameState == 3)

@@ -395,7 +395,7 @@ namespace OnARoll
 		private void levelIntro()
 		{
 			// Fade from black at start of level unless loading from checkpoint
-			spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (byte)Math.Max(0, Math.Min(950 - animationLoopCounter * 4, 255))));
+			spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)Math.Max(0, Math.Min(950 - animationLoopCounter * 4, 255))));
 
 			// Sort out level intro text
 			if (level <= 16)
@@ -424,7 +424,7 @@ namespace OnARoll
 				startIntroWidth = Convert.ToInt16(SW / 2 - startIntroWidth / 2);
 
 				// Blue oval drawn this way so it stays in position after letters appear
-				spriteBatch.Draw(levelIntroOval, new Vector2(SW - startIntroWidth - 380, 60), new Color(0, 91, 183, introAlphaShadow));
+				spriteBatch.Draw(levelIntroOval, new Vector2(SW - startIntroWidth - 380, 60), new Color(0, 91, 183, (int)introAlphaShadow));
 
 				// Print characters one by one
 				Int16 charOffset = startIntroWidth;
@@ -463,7 +463,7 @@ namespace OnARoll
 					if (charTop != -1)
 					{
 						// Draw character
-						drawText(intro.Substring(i, 1), 2, charOffset, charTop, new Color(128, 192, 255, introAlpha), new Color(0, 0, (byte)tileSize, introAlpha), charScale, charRotation, false);
+						drawText(intro.Substring(i, 1), 2, charOffset, charTop, new Color(128, 192, 255, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), charScale, charRotation, false);
 					}
 
 					charOffset += characterWidth[(byte)intro[i] - 32];
@@ -480,9 +480,9 @@ namespace OnARoll
 				{
 					charTop = -615;
 				}
-				drawText("AREA", 1, SW - startIntroWidth - 350, charTop + 910, new Color(255 - 60, 255 - 30, 255 - 0, introAlpha), new Color(0, 0, (byte)tileSize, introAlpha), 1, 0, false);
+				drawText("AREA", 1, SW - startIntroWidth - 350, charTop + 910, new Color(255 - 60, 255 - 30, 255 - 0, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), 1, 0, false);
 				// The area number is the level's position within its group of four, 1 to 4.
-				drawText(((level - 1) % 4 + 1).ToString(), 3, SW - startIntroWidth - 195, charTop + 820, new Color(255 - 60, 255 - 30, 255 - 0, introAlpha), new Color(0, 0, (byte)tileSize, introAlpha), 1, 0, false);
+				drawText(((level - 1) % 4 + 1).ToString(), 3, SW - startIntroWidth - 195, charTop + 820, new Color(255 - 60, 255 - 30, 255 - 0, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), 1, 0, false);
 			}
 		}
 

@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Storage;
 
 namespace OnARoll
 {
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
         // Get whether one of the buttons being X is in a certain state for some player.
         private static bool stateX(bool singlePress, int playerIndex)
@@ -342,7 +342,7 @@ namespace OnARoll
                 }
                 else
                 {
-                    timeDifference = gameTime.TotalRealTime.Ticks - levelStartTime;
+                    timeDifference = gameTime.TotalGameTime.Ticks - levelStartTime;
                 }
                 // Times are in 100 ns ticks, 10,000,000 per second. Dividing by 600,000,000 gives
                 // whole minutes, and the second line gives seconds within the minute. For example,

@@ -9,9 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using Color = Microsoft.Xna.Framework.Graphics.Color;
 using System.Timers;
 using System.Xml.Serialization;
 
@@ -227,7 +225,7 @@ namespace OnARoll
         private static void pauseGame(GameTime gameTime)
         {
             paused = 1;
-            pauseTime = gameTime.TotalRealTime.Ticks;
+            pauseTime = gameTime.TotalGameTime.Ticks;
 
             cheatProgress = 0;
             statsPaused++;
@@ -241,7 +239,7 @@ namespace OnARoll
             paused = 0;
             // The time spent paused is added to levelStartTime, so the level timer leaves out the
             // pause.
-            levelStartTime = levelStartTime + gameTime.TotalRealTime.Ticks - pauseTime;
+            levelStartTime = levelStartTime + gameTime.TotalGameTime.Ticks - pauseTime;
 
             pauseTime = 0;
 

@@ -451,7 +451,7 @@ namespace OnARoll
 
             // Nothing is drawn outside the fade windows.
             if (fade != 0)
-                spriteBatch.Draw(whiteScreen, new Vector2(0, 0), new Color(0, 0, 0, fade));
+                spriteBatch.Draw(whiteScreen, new Vector2(0, 0), new Color(0, 0, 0, (int)fade));
 
         }
         #endregion

@@ -43,8 +43,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 1;
                     totalHits = 8;
-                    primary = new Color( Game1.enemyPrimaryColours[0].R, Game1.enemyPrimaryColours[0].G, Game1.enemyPrimaryColours[0].B, 0 );
-                    secondary = new Color( Game1.enemySecondaryColours[0].R, Game1.enemySecondaryColours[0].G, Game1.enemySecondaryColours[0].B, 0 );
+                    primary = new Color( Game1.enemyPrimaryColours[0].R, Game1.enemyPrimaryColours[0].G, Game1.enemyPrimaryColours[0].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[0].R, Game1.enemySecondaryColours[0].G, Game1.enemySecondaryColours[0].B, ( byte )0 );
                     break;
                 case 8:
                     xPos = 99;
@@ -53,8 +53,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 2;
                     totalHits = 12;
-                    primary = new Color( Game1.enemyPrimaryColours[1].R, Game1.enemyPrimaryColours[1].G, Game1.enemyPrimaryColours[1].B, 0 );
-                    secondary = new Color( Game1.enemySecondaryColours[1].R, Game1.enemySecondaryColours[1].G, Game1.enemySecondaryColours[1].B, 0 );
+                    primary = new Color( Game1.enemyPrimaryColours[1].R, Game1.enemyPrimaryColours[1].G, Game1.enemyPrimaryColours[1].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[1].R, Game1.enemySecondaryColours[1].G, Game1.enemySecondaryColours[1].B, ( byte )0 );
                     break;
                 case 12:
                     xPos = 70;
@@ -63,8 +63,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 3;
                     totalHits = 16;
-                    primary = new Color( Game1.enemyPrimaryColours[3 + 1].R, Game1.enemyPrimaryColours[3 + 1].G, Game1.enemyPrimaryColours[3 + 1].B, 0 );
-                    secondary = new Color( Game1.enemySecondaryColours[3 + 1].R, Game1.enemySecondaryColours[3 + 1].G, Game1.enemySecondaryColours[3 + 1].B, 0 );
+                    primary = new Color( Game1.enemyPrimaryColours[3 + 1].R, Game1.enemyPrimaryColours[3 + 1].G, Game1.enemyPrimaryColours[3 + 1].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[3 + 1].R, Game1.enemySecondaryColours[3 + 1].G, Game1.enemySecondaryColours[3 + 1].B, ( byte )0 );
                     break;
                 case 16:
                     xPos = 90;
@@ -73,8 +73,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 4;
                     totalHits = 24;
-                    primary = new Color( Game1.enemyPrimaryColours[4 + 1].R, Game1.enemyPrimaryColours[4 + 1].G, Game1.enemyPrimaryColours[4 + 1].B, 0 );
-                    secondary = new Color( Game1.enemySecondaryColours[4 + 1].R, Game1.enemySecondaryColours[4 + 1].G, Game1.enemySecondaryColours[4 + 1].B, 0 );
+                    primary = new Color( Game1.enemyPrimaryColours[4 + 1].R, Game1.enemyPrimaryColours[4 + 1].G, Game1.enemyPrimaryColours[4 + 1].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[4 + 1].R, Game1.enemySecondaryColours[4 + 1].G, Game1.enemySecondaryColours[4 + 1].B, ( byte )0 );
                     xMove = 1;
                     yMove = -1;
                     break;
@@ -100,7 +100,7 @@ namespace OnARoll {
             if ( animationLoopCounter <= 128 ) {
                 primary = new Color( primary.R, primary.G, primary.B, Convert.ToByte( Math.Min( animationLoopCounter * 2, 255 ) ) );
                 secondary = new Color( secondary.R, secondary.G, secondary.B, Convert.ToByte( Math.Min( animationLoopCounter * 2, 255 ) ) );
-                white = new Color( 255, 255, 255, Convert.ToByte( Math.Min( animationLoopCounter * 2, 255 ) ) );
+                white = new Color( 255, 255, 255, ( int )Convert.ToByte( Math.Min( animationLoopCounter * 2, 255 ) ) );
                 return bossAttacking;
             }
 
@@ -209,7 +209,7 @@ namespace OnARoll {
             if ( hits == 0 && bossFlashing < 128 ) {
                 primary = new Color( primary.R, primary.G, primary.B, Convert.ToByte( bossFlashing * 2 ) );
                 secondary = new Color( secondary.R, secondary.G, secondary.B, Convert.ToByte( bossFlashing * 2 ) );
-                white = new Color( 255, 255, 255, Convert.ToByte( bossFlashing * 2 ) );
+                white = new Color( 255, 255, 255, ( int )Convert.ToByte( bossFlashing * 2 ) );
             }
 
             //Ground pound

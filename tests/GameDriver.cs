@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+// One game at a time: the game keeps its state in static fields.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OnARoll.Tests
+{
+    /// <summary>
+    /// Runs the real Game1 as Program.Main does (the game, the controller ports, Run) on a thread of
+    /// its own, headless, with its storage in a folder of the test's, and holds it after every frame
+    /// so that the test can read its state and press keys between frames.
+    /// </summary>
+    sealed class GameDriver : IDisposable
+    {
+        public readonly string StorageRoot;
+        public int Frame { get; private set; }
+        public bool Exited { get; private set; }
+
+        private readonly SemaphoreSlim frameDone = new SemaphoreSlim(0);
+        private readonly SemaphoreSlim nextFrame = new SemaphoreSlim(0);
+        private readonly Thread thread;
+        private Exception failure;
+
+        public GameDriver(string storageRoot = null)
+        {
+            StorageRoot = storageRoot ?? Directory.CreateTempSubdirectory("onaroll-").FullName;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", StorageRoot);
+            // Each game starts from the initial values of the game's static fields.
+            typeof(Game1).TypeInitializer.Invoke(null, null);
+            thread = new Thread(RunGame);
+            thread.Start();
+            Step();
+        }
+
+        public string SavePath => Path.Combine(StorageRoot, "On A Roll", "save.dat");
+
+        private void RunGame()
+        {
+            try
+            {
+                using (var game = new Game1())
+                {
+                    // Frames follow each other without waiting for the clock.
+                    game.IsFixedTimeStep = false;
+                    game.Components.Add(new FrameHook(game, this));
+                    GamePadPorts.Fill();
+                    game.Run();
+                }
+            }
+            catch (Exception e)
+            {
+                failure = e;
+            }
+            Exited = true;
+            frameDone.Release();
+        }
+
+        private sealed class FrameHook : DrawableGameComponent
+        {
+            private readonly GameDriver driver;
+
+            public FrameHook(Game game, GameDriver driver) : base(game)
+            {
+                this.driver = driver;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                driver.Frame++;
+                driver.frameDone.Release();
+                driver.nextFrame.Wait();
+            }
+        }
+
+        /// <summary>Lets the game run the given number of frames (fewer if it exits).</summary>
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames && !Exited; i++)
+            {
+                if (Frame > 0)
+                    nextFrame.Release();
+                frameDone.Wait();
+            }
+            if (failure != null)
+                throw new Exception("The game failed", failure);
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
+        public void RunUntil(Func<bool> condition, int maxFrames, string what = "the awaited state")
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition())
+                    return;
+                Assert.False(Exited, "The game exited before " + what);
+                Step();
+            }
+            Assert.True(condition(), what + " was not reached in " + maxFrames + " frames");
+        }
+
+        public void Down(Keys key) => PushKey(0x300, key);
+
+        public void Up(Keys key) => PushKey(0x301, key);
+
+        /// <summary>Presses and releases a key: one frame down, one frame up.</summary>
+        public void Press(Keys key)
+        {
+            Down(key);
+            Step();
+            Up(key);
+            Step();
+        }
+
+        public void Press(params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+                Press(key);
+        }
+
+        public static T Get<T>(string field) => (T)FieldOf(field).GetValue(null);
+
+        public static void Set(string field, object value) => FieldOf(field).SetValue(null, value);
+
+        public static T Get<T>(object instance, string field) =>
+            (T)instance.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(instance);
+
+        private static FieldInfo FieldOf(string field) =>
+            typeof(Game1).GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+
+        public static int GameState => Get<int>("gameState");
+
+        public static int LoadStorage => Get<int>("loadStorage");
+
+        /// <summary>The save file as the game last wrote it.</summary>
+        public Game1.GameSaveData Save()
+        {
+            using (var file = File.OpenRead(SavePath))
+                return (Game1.GameSaveData)new XmlSerializer(typeof(Game1.GameSaveData)).Deserialize(file);
+        }
+
+        public void Dispose()
+        {
+            if (!Exited)
+            {
+                var quit = new SdlEvent { type = 0x100 };
+                SDL_PushEvent(ref quit);
+                while (!Exited)
+                {
+                    nextFrame.Release();
+                    frameDone.Wait();
+                }
+            }
+            thread.Join();
+        }
+
+        private static void PushKey(uint type, Keys key)
+        {
+            int sym = key switch
+            {
+                Keys.Escape => 27,
+                Keys.Right => 0x4000004F,
+                Keys.Left => 0x40000050,
+                Keys.Down => 0x40000051,
+                Keys.Up => 0x40000052,
+                _ => char.ToLowerInvariant((char)key),
+            };
+            var keyEvent = new SdlEvent { type = type, state = (byte)(type == 0x300 ? 1 : 0), sym = sym };
+            Assert.Equal(1, SDL_PushEvent(ref keyEvent));
+        }
+
+        [StructLayout(LayoutKind.Explicit, Size = 56)]
+        private struct SdlEvent
+        {
+            [FieldOffset(0)] public uint type;
+            [FieldOffset(12)] public byte state;
+            [FieldOffset(20)] public int sym;
+        }
+
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern int SDL_PushEvent(ref SdlEvent e);
+    }
+}
