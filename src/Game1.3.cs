@@ -18,7 +18,8 @@ namespace OnARoll
             GraphicsDevice.Clear(Color.Black);
 
             //Draws the menu
-            spriteBatch.Begin();
+            // The colours give straight (not premultiplied) alpha, as XNA 3.1 blended them.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             //Draws the game's title screen if it is not performing another task
             byte dimmingValue = 0;
             // The title artwork is drawn only when no save is running and storage loading has

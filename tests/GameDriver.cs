@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -26,21 +28,43 @@ namespace OnARoll.Tests
 
         private readonly SemaphoreSlim frameDone = new SemaphoreSlim(0);
         private readonly SemaphoreSlim nextFrame = new SemaphoreSlim(0);
-        private readonly Thread thread;
+        private readonly ManualResetEventSlim finished = new ManualResetEventSlim();
         private Exception failure;
+        private Color[] capture;
 
         public GameDriver(string storageRoot = null)
         {
             StorageRoot = storageRoot ?? Directory.CreateTempSubdirectory("onaroll-").FullName;
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", StorageRoot);
-            // Each game starts from the initial values of the game's static fields.
-            typeof(Game1).TypeInitializer.Invoke(null, null);
-            thread = new Thread(RunGame);
-            thread.Start();
+            // The game keeps its state in static fields: each game starts from their first values.
+            foreach (var (field, value) in initialState)
+                field.SetValue(null, value is Array array ? array.Clone() : value);
+            games.Add(RunGame);
             Step();
         }
 
         public string SavePath => Path.Combine(StorageRoot, "On A Roll", "save.dat");
+
+        private static readonly (FieldInfo, object)[] initialState = typeof(Game1)
+            .GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(field => !field.IsLiteral)
+            .Select(field => (field, field.GetValue(null) is Array array ? array.Clone() : field.GetValue(null)))
+            .ToArray();
+
+        // MonoGame keeps to the thread that made its first graphics device, so every game runs on
+        // this one thread, one after the other.
+        private static readonly BlockingCollection<Action> games = StartGameThread();
+
+        private static BlockingCollection<Action> StartGameThread()
+        {
+            var queue = new BlockingCollection<Action>();
+            new Thread(() =>
+            {
+                foreach (Action game in queue.GetConsumingEnumerable())
+                    game();
+            }) { IsBackground = true }.Start();
+            return queue;
+        }
 
         private void RunGame()
         {
@@ -60,6 +84,7 @@ namespace OnARoll.Tests
                 failure = e;
             }
             Exited = true;
+            finished.Set();
             frameDone.Release();
         }
 
@@ -74,6 +99,8 @@ namespace OnARoll.Tests
 
             public override void Draw(GameTime gameTime)
             {
+                if (driver.capture != null)
+                    GraphicsDevice.GetBackBufferData(driver.capture);
                 driver.Frame++;
                 driver.frameDone.Release();
                 driver.nextFrame.Wait();
@@ -125,6 +152,39 @@ namespace OnARoll.Tests
                 Press(key);
         }
 
+        /// <summary>
+        /// Runs one frame and returns what it drew, row by row (1280 by 720). SDL's offscreen window
+        /// keeps its first size, 800 by 480, so only the part below y 240 and left of x 800 is seen.
+        /// </summary>
+        public Color[] Capture()
+        {
+            capture = new Color[1280 * 720];
+            Step();
+            Color[] frame = capture;
+            capture = null;
+            return frame;
+        }
+
+        /// <summary>How many pixels of the area are bright.</summary>
+        public static int LitPixels(Color[] frame, Rectangle area)
+        {
+            int lit = 0;
+            for (int y = area.Top; y < area.Bottom; y++)
+                for (int x = area.Left; x < area.Right; x++)
+                    if (frame[y * 1280 + x].R + frame[y * 1280 + x].G + frame[y * 1280 + x].B > 384)
+                        lit++;
+            return lit;
+        }
+
+        /// <summary>Writes a save file into a storage folder, as the game writes it.</summary>
+        public static void WriteSave(string storageRoot, Game1.GameSaveData save)
+        {
+            string folder = Path.Combine(storageRoot, "On A Roll");
+            Directory.CreateDirectory(folder);
+            using (var file = File.Create(Path.Combine(folder, "save.dat")))
+                new XmlSerializer(typeof(Game1.GameSaveData)).Serialize(file, save);
+        }
+
         public static T Get<T>(string field) => (T)FieldOf(field).GetValue(null);
 
         public static void Set(string field, object value) => FieldOf(field).SetValue(null, value);
@@ -140,9 +200,11 @@ namespace OnARoll.Tests
         public static int LoadStorage => Get<int>("loadStorage");
 
         /// <summary>The save file as the game last wrote it.</summary>
-        public Game1.GameSaveData Save()
+        public Game1.GameSaveData Save() => ReadSave(StorageRoot);
+
+        public static Game1.GameSaveData ReadSave(string storageRoot)
         {
-            using (var file = File.OpenRead(SavePath))
+            using (var file = File.OpenRead(Path.Combine(storageRoot, "On A Roll", "save.dat")))
                 return (Game1.GameSaveData)new XmlSerializer(typeof(Game1.GameSaveData)).Deserialize(file);
         }
 
@@ -158,11 +220,13 @@ namespace OnARoll.Tests
                     frameDone.Wait();
                 }
             }
-            thread.Join();
+            finished.Wait();
         }
 
-        private static void PushKey(uint type, Keys key)
+        private void PushKey(uint type, Keys key)
         {
+            if (Exited)
+                return;
             int sym = key switch
             {
                 Keys.Escape => 27,
