@@ -57,6 +57,10 @@ namespace OnARoll.Tests
 
         private static BlockingCollection<Action> StartGameThread()
         {
+            // SDL unloads the GL libraries when a game ends, and the next game's graphics device
+            // then at times finds no GL entry points. Held loaded for the whole run, they stay.
+            NativeLibrary.Load("libEGL.so.1");
+            NativeLibrary.Load("libGL.so.1");
             var queue = new BlockingCollection<Action>();
             new Thread(() =>
             {
@@ -196,6 +200,32 @@ namespace OnARoll.Tests
             typeof(Game1).GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
         public static int GameState => Get<int>("gameState");
+
+        public static int Counter => Get<int>("animationLoopCounter");
+
+        internal static character Character => Get<character>("c");
+
+        /// <summary>From the title: Start, the help screen, Start again, and the level's intro.</summary>
+        public void StartPlaying()
+        {
+            RunUntil(() => GameState == 0, 500, "the title screen");
+            Press(Keys.S);
+            RunUntil(() => Counter == 1000070, 100, "the help screen");
+            Press(Keys.S);
+            RunUntil(() => GameState == 1, 100, "the level");
+            Assert.True(Counter < 200, "the level intro is running");
+            RunUntil(() => Counter >= 200, 200, "the end of the level intro");
+        }
+
+        /// <summary>Rolls right through level 1, jumping once over the hazard and the pit.</summary>
+        public void RollThroughLevelOne()
+        {
+            Down(Keys.Right);
+            RunUntil(() => Character.xPos == 31 && Character.characterOffGround == -1, 300, "the run-up to the jump");
+            Press(Keys.A);
+            RunUntil(() => Character.characterLevelEnd > 0, 300, "the end of level 1");
+            Up(Keys.Right);
+        }
 
         public static int LoadStorage => Get<int>("loadStorage");
 
