@@ -170,15 +170,24 @@ namespace OnARoll.Tests
         }
 
         /// <summary>How many pixels of the area are bright.</summary>
-        public static int LitPixels(Color[] frame, Rectangle area)
+        public static int LitPixels(Color[] frame, Rectangle area) => Pixels(frame, area, pixel => pixel.R + pixel.G + pixel.B > 384);
+
+        /// <summary>How many pixels of the area are red.</summary>
+        public static int RedPixels(Color[] frame, Rectangle area) => Pixels(frame, area, pixel => pixel.R > 128 && pixel.G < 64);
+
+        private static int Pixels(Color[] frame, Rectangle area, Func<Color, bool> matches)
         {
-            int lit = 0;
+            int count = 0;
             for (int y = area.Top; y < area.Bottom; y++)
                 for (int x = area.Left; x < area.Right; x++)
-                    if (frame[y * 1280 + x].R + frame[y * 1280 + x].G + frame[y * 1280 + x].B > 384)
-                        lit++;
-            return lit;
+                    if (matches(frame[y * 1280 + x]))
+                        count++;
+            return count;
         }
+
+        /// <summary>The stand-in's trial mode: only a test turns it off.</summary>
+        public static void SetTrialMode(bool on) =>
+            typeof(Microsoft.Xna.Framework.GamerServices.Guide).GetProperty("IsTrialMode").SetValue(null, on);
 
         /// <summary>Writes a save file into a storage folder, as the game writes it.</summary>
         public static void WriteSave(string storageRoot, Game1.GameSaveData save)

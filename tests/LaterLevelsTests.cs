@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static OnARoll.Tests.GameDriver;
@@ -11,9 +10,9 @@ namespace OnARoll.Tests
     // These levels follow the trial's first level, so trial mode is turned off for them.
     public class LaterLevelsTests : IDisposable
     {
-        public LaterLevelsTests() => typeof(Guide).GetProperty("IsTrialMode").SetValue(null, false);
+        public LaterLevelsTests() => SetTrialMode(false);
 
-        public void Dispose() => typeof(Guide).GetProperty("IsTrialMode").SetValue(null, true);
+        public void Dispose() => SetTrialMode(true);
 
         private static string RootWithProgress(int progress)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static OnARoll.Tests.GameDriver;
@@ -51,8 +50,7 @@ namespace OnARoll.Tests
                 Assert.True(Get<int>("useLiveController") > 0, "buying failed");
                 game.RunUntil(() => Get<int>("useLiveController") % 50 >= 12, 50);
                 Color[] frame = game.Capture();
-                Assert.True(LitPixels(frame, new Rectangle(300, 583, 490, 25)) + Red(frame, new Rectangle(300, 583, 490, 25)) > 100,
-                    "the prompt to use a controller signed into XBox Live is shown");
+                Assert.True(RedPixels(frame, new Rectangle(300, 583, 490, 25)) > 100, "the prompt to use a controller signed into XBox Live is shown");
                 game.Press(Keys.A);
                 Assert.Equal(6, LoadStorage);
                 Assert.Equal(0, GameState);
@@ -67,13 +65,12 @@ namespace OnARoll.Tests
                 Assert.True(game.Exited);
                 Assert.True(game.Save().timeRunning > running, "B saved");
             }
-            var trialMode = typeof(Guide).GetProperty("IsTrialMode");
             try
             {
                 using (var game = new GameDriver())
                 {
                     game.StartPlaying();
-                    trialMode.SetValue(null, false);
+                    SetTrialMode(false);
                     game.RollThroughLevelOne();
                     game.RunUntil(() => Get<int>("level") == 2, 700, "level 2");
                     Assert.True(Get<int>("saveOperation") > 0, "the game saves");
@@ -84,7 +81,7 @@ namespace OnARoll.Tests
             }
             finally
             {
-                trialMode.SetValue(null, true);
+                SetTrialMode(true);
             }
         }
 
@@ -183,16 +180,6 @@ namespace OnARoll.Tests
             {
                 Console.SetIn(input);
             }
-        }
-
-        private static int Red(Color[] frame, Rectangle area)
-        {
-            int red = 0;
-            for (int y = area.Top; y < area.Bottom; y++)
-                for (int x = area.Left; x < area.Right; x++)
-                    if (frame[y * 1280 + x].R > 128 && frame[y * 1280 + x].G < 64)
-                        red++;
-            return red;
         }
     }
 }
