@@ -43,8 +43,6 @@ namespace OnARoll.Tests
             Step();
         }
 
-        public string SavePath => Path.Combine(StorageRoot, "On A Roll", "save.dat");
-
         private static readonly (FieldInfo, object)[] initialState = typeof(Game1)
             .GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(field => !field.IsLiteral)
