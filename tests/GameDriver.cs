@@ -34,7 +34,7 @@ namespace OnARoll.Tests
 
         public GameDriver(string storageRoot = null)
         {
-            StorageRoot = storageRoot ?? Directory.CreateTempSubdirectory("onaroll-").FullName;
+            StorageRoot = storageRoot ?? NewStorageRoot();
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", StorageRoot);
             // The game keeps its state in static fields: each game starts from their first values.
             foreach (var (field, value) in initialState)
@@ -186,6 +186,9 @@ namespace OnARoll.Tests
         /// <summary>The stand-in's trial mode: only a test turns it off.</summary>
         public static void SetTrialMode(bool on) =>
             typeof(Microsoft.Xna.Framework.GamerServices.Guide).GetProperty("IsTrialMode").SetValue(null, on);
+
+        /// <summary>A new empty folder for a game's storage.</summary>
+        public static string NewStorageRoot() => Directory.CreateTempSubdirectory("onaroll-").FullName;
 
         /// <summary>Writes a save file into a storage folder, as the game writes it.</summary>
         public static void WriteSave(string storageRoot, Game1.GameSaveData save)

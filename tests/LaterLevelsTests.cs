@@ -16,7 +16,7 @@ namespace OnARoll.Tests
 
         private static string RootWithProgress(int progress)
         {
-            string root = Directory.CreateTempSubdirectory("onaroll-").FullName;
+            string root = NewStorageRoot();
             WriteSave(root, new Game1.GameSaveData(true) { gameProgress = progress });
             return root;
         }

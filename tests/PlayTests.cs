@@ -144,7 +144,7 @@ namespace OnARoll.Tests
         [Fact]
         public void LostLivesRestartAtTheCheckpointUntilTheGameIsOverAndTheHighScoreIsNamed()
         {
-            string root = Directory.CreateTempSubdirectory("onaroll-").FullName;
+            string root = NewStorageRoot();
             var save = new Game1.GameSaveData(true);
             save.hsScores[9] = 50;
             WriteSave(root, save);

@@ -7,12 +7,21 @@ namespace OnARoll.Tests
 {
     public class StorageTests
     {
-        private static string NewRoot() => Directory.CreateTempSubdirectory("onaroll-").FullName;
+        /// <summary>A new game on the storage reaches the error screen, where the key exits.</summary>
+        private static void AssertExitsOn(string root, int errorScreen, Keys exit, string what)
+        {
+            using (var game = new GameDriver(root))
+            {
+                game.RunUntil(() => LoadStorage == errorScreen, 10, what);
+                game.Press(exit);
+                Assert.True(game.Exited);
+            }
+        }
 
         [Fact]
         public void AStorageRootThatCannotBeAFolderOffersRetryPlayWithoutSavingAndExit()
         {
-            string notAFolder = Path.Combine(NewRoot(), "storage");
+            string notAFolder = Path.Combine(NewStorageRoot(), "storage");
             File.WriteAllText(notAFolder, "a file where the storage folder should be");
             using (var game = new GameDriver(notAFolder))
             {
@@ -35,18 +44,13 @@ namespace OnARoll.Tests
                 game.Press(Keys.A, Keys.Right, Keys.S);
                 Assert.Equal(0, Get<int>("saveOperation"));
             }
-            using (var game = new GameDriver(notAFolder))
-            {
-                game.RunUntil(() => LoadStorage == 2, 10, "FAILED TO SELECT A STORAGE DEVICE");
-                game.Press(Keys.X);
-                Assert.True(game.Exited);
-            }
+            AssertExitsOn(notAFolder, 2, Keys.X, "FAILED TO SELECT A STORAGE DEVICE");
         }
 
         [Fact]
         public void ASaveThatIsNotASaveOffersReselectPlayWithoutSavingResetAndExit()
         {
-            string root = NewRoot();
+            string root = NewStorageRoot();
             Directory.CreateDirectory(Path.Combine(root, "On A Roll"));
             string savePath = Path.Combine(root, "On A Roll", "save.dat");
             File.WriteAllText(savePath, "not a save");
@@ -68,18 +72,13 @@ namespace OnARoll.Tests
                 Assert.Equal(new Game1.GameSaveData(true).hsNames, game.Save().hsNames);
             }
             File.WriteAllText(savePath, "not a save");
-            using (var game = new GameDriver(root))
-            {
-                game.RunUntil(() => LoadStorage == 3, 10, "FAILED TO LOAD GAME DATA");
-                game.Press(Keys.Y);
-                Assert.True(game.Exited);
-            }
+            AssertExitsOn(root, 3, Keys.Y, "FAILED TO LOAD GAME DATA");
         }
 
         [Fact]
         public void ASaveThatCannotBeWrittenOffersRetrySavingOffAndExit()
         {
-            string root = NewRoot();
+            string root = NewStorageRoot();
             string savePath = Path.Combine(root, "On A Roll", "save.dat");
             Directory.CreateDirectory(savePath);
             using (var game = new GameDriver(root))
@@ -103,12 +102,7 @@ namespace OnARoll.Tests
                 Assert.Equal(0, Get<int>("saveOperation"));
                 Assert.Equal(0, GameState);
             }
-            using (var game = new GameDriver(root))
-            {
-                game.RunUntil(() => LoadStorage == 4, 10, "FAILED TO SAVE GAME DATA");
-                game.Press(Keys.X);
-                Assert.True(game.Exited);
-            }
+            AssertExitsOn(root, 4, Keys.X, "FAILED TO SAVE GAME DATA");
         }
     }
 }

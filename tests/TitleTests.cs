@@ -49,7 +49,7 @@ namespace OnARoll.Tests
         [Fact]
         public void TitleCyclesTheHighScoresShowsStatisticsChoosesTheLevelGroupAndExitsWithASave()
         {
-            string root = Directory.CreateTempSubdirectory("onaroll-").FullName;
+            string root = NewStorageRoot();
             var progress = new Game1.GameSaveData(true) { gameProgress = 2, totalScore = 1234 };
             WriteSave(root, progress);
             using (var game = new GameDriver(root))
