@@ -54,9 +54,10 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             Console.WriteLine(title);
             Console.WriteLine(description);
-            Task<string> input = Task.Run(() => Console.In.ReadLine());
+            // The read waits on a thread of its own, and the answer is handed on from that thread.
+            Task<string> input = Task.Factory.StartNew(() => Console.In.ReadLine(), TaskCreationOptions.LongRunning);
             if (callback != null)
-                input.ContinueWith(typed => callback(typed));
+                input.ContinueWith(typed => callback(typed), TaskContinuationOptions.ExecuteSynchronously);
             return input;
         }
 

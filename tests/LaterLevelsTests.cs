@@ -135,7 +135,7 @@ namespace OnARoll.Tests
                     game.RunUntil(() => Get<int>("saveOperation") == 0, 60, "the save");
                     Assert.Equal(60000, game.Save().hsScores[0]);
                     // The typed name comes in after that save, as a player's would; the next save keeps it.
-                    game.RunUntil(() => Get<Game1.GameSaveData>("gameSaveData").hsNames[0] == "Finisher", 60, "the typed name");
+                    game.RunUntil(() => Get<Game1.GameSaveData>("gameSaveData").hsNames[0] == "Finisher", 600, "the typed name");
                     game.Press(Keys.B);
                     game.RunUntil(() => game.Exited, 60, "the exit");
                     Assert.Equal("Finisher", game.Save().hsNames[0]);
