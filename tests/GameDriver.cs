@@ -190,13 +190,30 @@ namespace OnARoll.Tests
         /// <summary>A new empty folder for a game's storage.</summary>
         public static string NewStorageRoot() => Directory.CreateTempSubdirectory("onaroll-").FullName;
 
+        /// <summary>Where the game keeps its save in a storage folder.</summary>
+        public static string SavePath(string storageRoot) => Path.Combine(storageRoot, "On A Roll", "save.dat");
+
         /// <summary>Writes a save file into a storage folder, as the game writes it.</summary>
         public static void WriteSave(string storageRoot, Game1.GameSaveData save)
         {
-            string folder = Path.Combine(storageRoot, "On A Roll");
-            Directory.CreateDirectory(folder);
-            using (var file = File.Create(Path.Combine(folder, "save.dat")))
+            Directory.CreateDirectory(Path.GetDirectoryName(SavePath(storageRoot)));
+            using (var file = File.Create(SavePath(storageRoot)))
                 new XmlSerializer(typeof(Game1.GameSaveData)).Serialize(file, save);
+        }
+
+        /// <summary>Runs the test with the given text as the program's standard input.</summary>
+        public static void WithStandardInput(string text, Action test)
+        {
+            TextReader input = Console.In;
+            Console.SetIn(new StringReader(text));
+            try
+            {
+                test();
+            }
+            finally
+            {
+                Console.SetIn(input);
+            }
         }
 
         public static T Get<T>(string field) => (T)FieldOf(field).GetValue(null);
@@ -244,7 +261,7 @@ namespace OnARoll.Tests
 
         public static Game1.GameSaveData ReadSave(string storageRoot)
         {
-            using (var file = File.OpenRead(Path.Combine(storageRoot, "On A Roll", "save.dat")))
+            using (var file = File.OpenRead(SavePath(storageRoot)))
                 return (Game1.GameSaveData)new XmlSerializer(typeof(Game1.GameSaveData)).Deserialize(file);
         }
 

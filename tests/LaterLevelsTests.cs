@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -109,9 +108,7 @@ namespace OnARoll.Tests
         public void TheEndSequenceRollsThroughTheFourLandsThenChecksTheHighScoreAndSaves()
         {
             string root = RootWithProgress(4);
-            TextReader input = Console.In;
-            Console.SetIn(new StringReader("Finisher\n"));
-            try
+            WithStandardInput("Finisher\n", () =>
             {
                 using (var game = new GameDriver(root))
                 {
@@ -140,11 +137,7 @@ namespace OnARoll.Tests
                     game.RunUntil(() => game.Exited, 60, "the exit");
                     Assert.Equal("Finisher", game.Save().hsNames[0]);
                 }
-            }
-            finally
-            {
-                Console.SetIn(input);
-            }
+            });
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -148,9 +146,7 @@ namespace OnARoll.Tests
             var save = new Game1.GameSaveData(true);
             save.hsScores[9] = 50;
             WriteSave(root, save);
-            TextReader input = Console.In;
-            Console.SetIn(new StringReader("Tester\n"));
-            try
+            WithStandardInput("Tester\n", () =>
             {
                 using (var game = new GameDriver(root))
                 {
@@ -175,11 +171,7 @@ namespace OnARoll.Tests
                     Assert.Equal("Tester", game.Save().hsNames[9]);
                     Assert.Equal(Get<int>("score"), game.Save().hsScores[9]);
                 }
-            }
-            finally
-            {
-                Console.SetIn(input);
-            }
+            });
         }
     }
 }

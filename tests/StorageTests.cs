@@ -51,8 +51,8 @@ namespace OnARoll.Tests
         public void ASaveThatIsNotASaveOffersReselectPlayWithoutSavingResetAndExit()
         {
             string root = NewStorageRoot();
-            Directory.CreateDirectory(Path.Combine(root, "On A Roll"));
-            string savePath = Path.Combine(root, "On A Roll", "save.dat");
+            string savePath = SavePath(root);
+            Directory.CreateDirectory(Path.GetDirectoryName(savePath));
             File.WriteAllText(savePath, "not a save");
             using (var game = new GameDriver(root))
             {
@@ -79,7 +79,7 @@ namespace OnARoll.Tests
         public void ASaveThatCannotBeWrittenOffersRetrySavingOffAndExit()
         {
             string root = NewStorageRoot();
-            string savePath = Path.Combine(root, "On A Roll", "save.dat");
+            string savePath = SavePath(root);
             Directory.CreateDirectory(savePath);
             using (var game = new GameDriver(root))
             {
