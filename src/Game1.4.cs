@@ -207,7 +207,7 @@ namespace OnARoll
 						if (staticTileAnimationFrames[255 - levelData[i, j, 0]] > 0)
 						{
 							// Animated tile - draw from current frame timer
-							spriteBatch.Draw(staticTiles[255 - levelData[i, j, 0]], new Vector2((i - Math.Max(levelXPos - 1, 0)) * tileSize - levelXOffset, (j - Math.Max(levelYPos - 1, 0)) * tileSize - levelYOffset), new Rectangle(animationLoopCounter % (staticTileAnimationFrames[255 - levelData[i, j, 0]] * 2) / 2 * tileSize, 0, tileSize, 166), getStaticTileColour(levelData[i, j, 0]));
+							spriteBatch.Draw(staticTiles[255 - levelData[i, j, 0]], new Vector2((i - Math.Max(levelXPos - 1, 0)) * tileSize - levelXOffset, (j - Math.Max(levelYPos - 1, 0)) * tileSize - levelYOffset), new Rectangle(animationLoopCounter % (staticTileAnimationFrames[255 - levelData[i, j, 0]] * 2) / 2 * tileSize, 0, tileSize, staticTiles[255 - levelData[i, j, 0]].Height), getStaticTileColour(levelData[i, j, 0]));
 						}
 					}
 					else if (levelData[i, j, 0] >= 198)

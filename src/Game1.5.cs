@@ -628,7 +628,7 @@ namespace OnARoll
         private static void calculateBonuses()
         {
             // Get the time bonus.
-            timeBonus = (int)((1 - Math.Cos((float)((600f - (levelEndTime - levelStartTime) / 10000000)
+            timeBonus = (int)((1 - Math.Cos((float)(Math.Max(0f, 600f - (levelEndTime - levelStartTime) / 10000000)
                 / 1200f * Math.PI))) * 100) * 10;
             allEnemiesBonus = pointsForLevelEndBonuses;
             // Any enemy still in use that is not invincible cancels the all-enemies bonus.

@@ -486,9 +486,7 @@ namespace OnARoll
             // tile. Any other set, or no match, falls through to the plain tile for the code.
             if (tileSet == 1)
             {
-                // The test is i - 1 > 0 rather than >= 0, so column 1 never looks at column 0 and
-                // gets no left-neighbour substitution.
-                if (i - 1 > 0)
+                if (i - 1 >= 0)
                 {
                     switch (levelData[i - 1, j, zIndex])
                     {

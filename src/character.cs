@@ -109,7 +109,7 @@ namespace OnARoll
                         else if (i == 24) fallThrough[i, j] = Convert.ToInt16(Math.Round(Math.Sin(Math.Acos((Math.Min(j, 60) + 64) / (float)128)) * 128) - 96);
                         else if (i == 25) fallThrough[i, j] = Convert.ToInt16(fallThrough[24, j] + 64);
                         else if (i == 26) fallThrough[i, j] = Convert.ToInt16(fallThrough[24, j] + 128);
-                        else if (i == 27 || i == 28) fallThrough[i, j] = Convert.ToInt16(fallThrough[i - 4, 63 - j]);
+                        else if (i >= 27 && i <= 30) fallThrough[i, j] = Convert.ToInt16(fallThrough[i - 4, 63 - j]);
                         else if (i == 31) fallThrough[i, j] = Convert.ToInt16(160 - Math.Round(Math.Sin(Math.Acos(j / (float)128)) * 128));
                         else if (i == 32) fallThrough[i, j] = Convert.ToInt16(160 - Math.Round(Math.Sin(Math.Acos((j + 64) / (float)128)) * 128));
                         else if (i == 33 || i == 34) fallThrough[i, j] = Convert.ToInt16(fallThrough[i - 1, j] - 64);
@@ -652,8 +652,8 @@ namespace OnARoll
                 {
                     for (int fallCheckY = -1; fallCheckY <= 1; fallCheckY++)
                     {
-                        // Tiles 222 and above are not in the tables and have no collision.
-                        if (xPos + fallCheckX >= 0 && yPos + fallCheckY >= 0 && xPos + fallCheckX < Game1.xSize && yPos + fallCheckY < Game1.ySize && Game1.levelData[xPos + fallCheckX, yPos + fallCheckY, characterZIndex] <= 221)
+                        // Tiles 221 and above are not in the tables and have no collision.
+                        if (xPos + fallCheckX >= 0 && yPos + fallCheckY >= 0 && xPos + fallCheckX < Game1.xSize && yPos + fallCheckY < Game1.ySize && Game1.levelData[xPos + fallCheckX, yPos + fallCheckY, characterZIndex] < 221)
                         {
                             for (int fallCheckTranslate = 0; fallCheckTranslate < 64; fallCheckTranslate++)
                             {
@@ -1096,7 +1096,7 @@ namespace OnARoll
             // speed keeps the sprite turning.
             if (yPos + 1 < Game1.ySize)
             {
-                if (xPos - 1 >= 0 && yOffset == 63 && (Game1.levelData[xPos, yPos, characterZIndex] == 15 || Game1.levelData[xPos, yPos, characterZIndex] == 20) && Game1.levelData[xPos - 1, yPos + 1, characterZIndex] == 0 && canFallFromVerticalWallOrCliff[Game1.levelData[xPos, yPos + 1, characterZIndex]])
+                if (xPos - 1 >= 0 && yOffset == 63 && (Game1.levelData[xPos, yPos, characterZIndex] == 15 || Game1.levelData[xPos, yPos, characterZIndex] == 20) && Game1.levelData[xPos - 1, yPos + 1, characterZIndex] == 0 && (Game1.levelData[xPos, yPos + 1, characterZIndex] >= canFallFromVerticalWallOrCliff.Length || canFallFromVerticalWallOrCliff[Game1.levelData[xPos, yPos + 1, characterZIndex]]))
                 {
                     xOffset -= 32;
                     realignX(1);
@@ -1109,7 +1109,7 @@ namespace OnARoll
                         previousAngles[i] = 0;
                     }
                 }
-                else if (xPos + 1 < Game1.xSize && yOffset == 63 && (Game1.levelData[xPos, yPos, characterZIndex] == 18 || Game1.levelData[xPos, yPos, characterZIndex] == 22) && Game1.levelData[xPos + 1, yPos + 1, characterZIndex] == 0 && canFallFromVerticalWallOrCliff[Game1.levelData[xPos, yPos + 1, characterZIndex]])
+                else if (xPos + 1 < Game1.xSize && yOffset == 63 && (Game1.levelData[xPos, yPos, characterZIndex] == 18 || Game1.levelData[xPos, yPos, characterZIndex] == 22) && Game1.levelData[xPos + 1, yPos + 1, characterZIndex] == 0 && (Game1.levelData[xPos, yPos + 1, characterZIndex] >= canFallFromVerticalWallOrCliff.Length || canFallFromVerticalWallOrCliff[Game1.levelData[xPos, yPos + 1, characterZIndex]]))
                 {
                     xOffset += 32;
                     realignX(-1);

@@ -83,7 +83,7 @@ namespace OnARoll {
                 // of 60 times its parameter. It can only turn at a tile boundary where xOffset is
                 // 0.
                 yOffset = ( float )-( Math.Sin( xOffset * Math.PI / 64 ) * ( 60 * enemyParameter ) );
-                if ( xOffset == 0 && ( xPos - 2 < 0 || ( ( xMove > 0 && ( Game1.levelData[xPos + 1, yPos, 0] != 2 || enemyTurnTile[Game1.levelData[xPos + 1, yPos - 1, 0]] || enemyTurnTile[Game1.levelData[xPos + 1, yPos - 2, 0]] ) )
+                if ( xOffset == 0 && ( xPos - 2 < 0 || ( ( xMove > 0 && ( xPos + 1 >= Game1.xSize || Game1.levelData[xPos + 1, yPos, 0] != 2 || enemyTurnTile[Game1.levelData[xPos + 1, yPos - 1, 0]] || enemyTurnTile[Game1.levelData[xPos + 1, yPos - 2, 0]] ) )
                                                          || ( xMove < 0 && ( Game1.levelData[xPos - 2, yPos, 0] != 2 || enemyTurnTile[Game1.levelData[xPos - 2, yPos - 1, 0]] || enemyTurnTile[Game1.levelData[xPos - 2, yPos - 2, 0]] ) ) ) ) )
                     xMove = -xMove;
             }

@@ -37,6 +37,48 @@ namespace OnARoll.Tests
         }
 
         [Fact]
+        public void StarsAreDrawnInTheirCellsHoppersTurnAtTheEdgeAndCurvesAndWallsAreRidden()
+        {
+            using (var game = new GameDriver())
+            {
+                game.StartPlaying();
+                // Level 1's first star stands above the floor at x 320 to 384 and y 576 to 640: the
+                // floor below it looks as the floor with no star above it does.
+                Color[] frame = game.Capture();
+                Assert.Equal(frame[672 * 1280 + 608], frame[672 * 1280 + 352]);
+
+                // The floor runs to the last column. A hopper by the edge, sent right by a turning
+                // tile two columns to its left, turns back at the edge.
+                int xSize = Get<int>("xSize");
+                byte[,,] level = Get<byte[,,]>("levelData");
+                level[xSize - 4, 9, 0] = 101;
+                enemy hopper = System.Array.Find(Get<enemy[]>("enemies"), enemy => !enemy.inUse);
+                hopper.generateNew(xSize - 2, 10, 1, 0, 1);
+                game.Step(200);
+                Assert.InRange(hopper.xPos, xSize - 2, xSize - 1);
+
+                // Up a slope (11, 12) to row 8, down the curve 29 to a floor on row 9, round the
+                // corner 21 and down the wall 22, whose foot has a star below it, into a pit.
+                level[3, 9, 0] = 11;
+                level[4, 9, 0] = 12;
+                level[5, 8, 0] = 2;
+                level[6, 8, 0] = 29;
+                level[7, 9, 0] = level[8, 9, 0] = 2;
+                level[9, 9, 0] = 21;
+                level[9, 10, 0] = 22;
+                level[9, 11, 0] = 255;
+                level[10, 10, 0] = level[10, 11, 0] = 0;
+                for (int x = 3; x <= 8; x++)
+                    level[x, 10, 0] = 1;
+                level[5, 9, 0] = level[6, 9, 0] = 1;
+                game.Down(Keys.Right);
+                game.RunUntil(() => Character.xPos == 7 && Character.yPos == 9, 150, "the floor below the curve");
+                game.RunUntil(() => Character.characterLoseLife > 0, 100, "the fall past the wall's foot");
+                Assert.Equal(10, Character.xPos);
+            }
+        }
+
+        [Fact]
         public void TheTrialEndsAfterLevelOne()
         {
             using (var game = new GameDriver())
