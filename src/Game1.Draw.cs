@@ -31,9 +31,9 @@ namespace OnARoll
                 if (gameState == 0 || gameState == 3)
                 {
                     int animationCounter = animationLoopCounter;
-                    // On the options screen the title animation is driven by pointsForEnemyKill
-                    // instead of animationLoopCounter.
-                    if (gameState == 3) animationCounter = pointsForEnemyKill;
+                    // On the options screen the title animation is held at counter 100 instead of
+                    // following animationLoopCounter.
+                    if (gameState == 3) animationCounter = 100;
                     spriteBatch.Draw(titleScreen, Vector2.Zero, Color.White);
 
                     //The dimming effect on the title screen which has a delay before it begins
@@ -97,7 +97,7 @@ namespace OnARoll
                 drawText("Tons of hidden extras!", 0, -999999, 553, Color.White, Color.Black, 1f, 0f, false);
 
                 //Shows a prompt on how to buy the game
-                if (useLiveController % 50 >= characterColours) drawText("Please use a controller signed into XBox Live to buy the game!", 0, -999999, 583, new Color((byte)255, (byte)0, (byte)0, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
+                if (useLiveController % 50 >= 12) drawText("Please use a controller signed into XBox Live to buy the game!", 0, -999999, 583, new Color((byte)255, (byte)0, (byte)0, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
             }
             else if (loadStorage == 2)
             {
@@ -149,33 +149,31 @@ namespace OnARoll
                     drawText("Press B to turn off saving and continue the game", 0, -999999, yLoc + 180, buttonBColour, Color.Black, 1f, 0f, false);
                     drawText("Press X to exit the game", 0, -999999, yLoc + 210, buttonXColour, Color.Black, 1f, 0f, false);
                     drawText("IF YOU PRESS B:", 0, -999999, yLoc + 270, buttonBColour, Color.Black, 1f, 0f, false);
-                    // This line is placed using pauseMenuTop instead of a fixed offset like the
-                    // lines around it, so moving that value moves this line.
-                    drawText("You can still play without saving, but checkpoints, options and", 0, -999999, yLoc + pauseMenuTop, Color.White, Color.Black, 1f, 0f, false);
+                    drawText("You can still play without saving, but checkpoints, options and", 0, -999999, yLoc + 300, Color.White, Color.Black, 1f, 0f, false);
                     drawText("high scores will not be recorded.", 0, -999999, yLoc + 330, Color.White, Color.Black, 1f, 0f, false);
                 }
             }
             else if (loadStorage < 6)
             {
                 //Display wait message if storage device is loading/saving
-                drawText("Please Wait...", 1, -999999, pauseMenuTop, Color.White, Color.Black, 1f, 0f, false);
+                drawText("Please Wait...", 1, -999999, 300, Color.White, Color.Black, 1f, 0f, false);
             }
             else if (saveOperation > 0)
             {
                 //Flashing save message
-                if (saveOperation % pointsForEnemyKill > 21)
+                if (saveOperation % 100 > 21)
                 {
-                    // The phase is saveOperation % pointsForEnemyKill. Above 21 the text fades out
+                    // The phase is saveOperation % 100. Above 21 the text fades out
                     // at (40 - phase)·14, so 22 gives 252 and 40 gives 0. Convert.ToByte throws
                     // OverflowException outside 0..255, so the phase must stay at 40 or below
                     // here.
-                    dimmingValue = Convert.ToByte((40 - saveOperation % pointsForEnemyKill) * 14);
+                    dimmingValue = Convert.ToByte((40 - saveOperation % 100) * 14);
                 }
-                else if (saveOperation % pointsForEnemyKill < 20)
+                else if (saveOperation % 100 < 20)
                 {
                     // Below 20 the text fades in at (phase - 1)·14, so 1 gives 0 and 19 gives 252.
                     // A phase of 0 would give -14 and make Convert.ToByte throw.
-                    dimmingValue = Convert.ToByte((saveOperation % pointsForEnemyKill - 1) * 14);
+                    dimmingValue = Convert.ToByte((saveOperation % 100 - 1) * 14);
                 }
                 else
                 {
@@ -184,15 +182,15 @@ namespace OnARoll
                     dimmingValue = 255;
                 }
                 drawText("SAVING...", 2, -999999, 250, new Color(255, 255, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
-                drawText("Please do not turn off your console!", 1, -999999, maxPointsForEnemyKill, new Color(128, 192, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
+                drawText("Please do not turn off your console!", 1, -999999, 400, new Color(128, 192, 255, (int)dimmingValue), Color.Black, 1f, 0f, false);
             }
             else if (checkpointReached > 0)
             {
                 //Display the text to say a checkpoint has been reached
                 if (checkpointReached < 150) dimmingValue = Convert.ToByte(Math.Min(checkpointReached * 10, 255));
-                else dimmingValue = Convert.ToByte(Math.Min((pauseMenuTop - checkpointReached) * 10, 255));
-                // The checkpoint banner fades in over the first frames of checkpointReached, and
-                // fades out by counting down to pauseMenuTop.
+                else dimmingValue = Convert.ToByte(Math.Min((300 - checkpointReached) * 10, 255));
+                // The checkpoint banner fades in as checkpointReached counts down from 300, and
+                // fades out as it nears 0.
                 Color greyScale = new Color(255, 255, 255, (int)dimmingValue);
                 //Two lines of blue tiles run across the screen
                 for (int i = -64; i < SW + tileSize; i = i + 128)
@@ -217,7 +215,7 @@ namespace OnARoll
                 {
                     dimmingValue = 255;
                 }
-                else if (animationLoopCounter < pointsForEnemyKill)
+                else if (animationLoopCounter < 100)
                 {
                     // This fades in from black at 2.5 alpha per frame: counter 0 gives 255 and 102
                     // gives 0. The result must stay within 0..255 or Convert.ToByte throws.
@@ -271,7 +269,7 @@ namespace OnARoll
                     if (Guide.IsTrialMode)
                     {
                         drawText("Press X to Purchase the Full Game", 0, -999999, 556, new Color(buttonXColour.R, buttonXColour.G, buttonXColour.B, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
-                        if (useLiveController % 50 >= characterColours) drawText("Please use a controller signed into XBox Live to buy the game!", 0, -999999, 586, new Color((byte)255, (byte)0, (byte)0, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
+                        if (useLiveController % 50 >= 12) drawText("Please use a controller signed into XBox Live to buy the game!", 0, -999999, 586, new Color((byte)255, (byte)0, (byte)0, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
                         // The trial label blinks, shown for 25 frames and hidden for 25.
                         if ((animationLoopCounter % 50) < 25)
                         {
@@ -398,13 +396,13 @@ namespace OnARoll
                     if (animationLoopCounter < 1000070)
                     {
                         // The help screen fades from black to a minimum at counter 1000070, then
-                        // back to black after it. The product with tilesDown must stay within
+                        // back to black after it. The product with 13 must stay within
                         // 0..255 or Convert.ToByte throws.
-                        levelMapHide = Convert.ToByte((1000070 - animationLoopCounter) * tilesDown);
+                        levelMapHide = Convert.ToByte((1000070 - animationLoopCounter) * 13);
                     }
                     else if (animationLoopCounter > 1000070)
                     {
-                        levelMapHide = Convert.ToByte((animationLoopCounter - 1000070) * tilesDown);
+                        levelMapHide = Convert.ToByte((animationLoopCounter - 1000070) * 13);
                     }
                     else
                     {
@@ -482,7 +480,7 @@ namespace OnARoll
                 // reaching its cap of 32 at counter 64. The outline below uses twice this value.
                 dimmingValue = Convert.ToByte(Math.Min(animationLoopCounter / 2, 32));
                 //The character's base layer fading in
-                spriteBatch.Draw(characterLayer1, bossCoords, null, new Color((byte)tileSize, (byte)tileSize, (byte)tileSize, dimmingValue), 0, bossCentre, 10f, 0, 0f);
+                spriteBatch.Draw(characterLayer1, bossCoords, null, new Color((byte)64, (byte)64, (byte)64, dimmingValue), 0, bossCentre, 10f, 0, 0f);
                 //The grey overlay
                 spriteBatch.Draw(characterLayer2, bossCoords, null, new Color(192, 192, 192, (int)dimmingValue), 0, bossCentre, 10f, 0, 0f);
                 //The white outline
@@ -520,8 +518,8 @@ namespace OnARoll
                 //Dimming layer
                 spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, 224));
                 Color greyScale = new Color(128, 192, 255);
-                Color greyBorder = new Color(0, 0, (byte)tileSize);
-                drawText("Press up/down to select an option and right/left to change it", 0, -999999, pointsForEnemyKill, greyScale, greyBorder, 1f, 0f, false);
+                Color greyBorder = new Color(0, 0, 64);
+                drawText("Press up/down to select an option and right/left to change it", 0, -999999, 100, greyScale, greyBorder, 1f, 0f, false);
                 drawText("Press start to return to the title screen", 0, -999999, 130, greyScale, greyBorder, 1f, 0f, false);
                 int selectorLoc;
                 switch (optionsScreenMenuSelection)
@@ -542,7 +540,7 @@ namespace OnARoll
                 // The green band is 80 pixels tall and starts 8 pixels above the selected row.
                 spriteBatch.Draw(whiteScreen, new Vector2(0, selectorLoc - 8), new Rectangle(0, 0, SW, 80), new Color(0, 255, 0, 40));
                 spriteBatch.Draw(optionsArrowRight, new Vector2(100, selectorLoc), Color.White);
-                spriteBatch.Draw(optionsArrowLeft, new Vector2(SW - pointsForEnemyKill, selectorLoc), Color.White);
+                spriteBatch.Draw(optionsArrowLeft, new Vector2(SW - 100, selectorLoc), Color.White);
                 int j;
                 // One swatch is drawn per colour, 70 pixels apart from x 223. The select box sits
                 // 4 pixels up and left of the chosen one.

@@ -401,11 +401,10 @@ namespace OnARoll
         
         private void updateEndOfLevel()
         {
-            // All timing is in frames since the level ended. Tallying runs from frameLevelStart
-            // until pauseMenuTop, anything left is flushed at pauseMenuTop, and the game moves on
-            // from frame 650.
+            // All timing is in frames since the level ended. Tallying runs from frame 200 until
+            // 300, anything left is flushed at 300, and the game moves on from frame 650.
             int frameOffset = animationLoopCounter - c.characterLevelEnd;
-            if (frameOffset >= frameLevelStart && frameOffset < pauseMenuTop)
+            if (frameOffset >= 200 && frameOffset < 300)
             {
                 bool tallyingPointsFromThisLevel = false;
                 if (totalStars > 0)
@@ -468,9 +467,9 @@ namespace OnARoll
                     }
                 }
             }
-            else if (frameOffset == pauseMenuTop)
+            else if (frameOffset == 300)
             {
-                // Anything still untallied at pauseMenuTop is added in one step, so the score is
+                // Anything still untallied at frame 300 is added in one step, so the score is
                 // final even if the counters had not finished.
                 addToScore(stars);
                 stars = 0;
@@ -494,7 +493,7 @@ namespace OnARoll
             spriteBatch.Draw(levelIntroOval, new Vector2(800, 10), new Color(
                 (byte)0, (byte)91, (byte)183, opacity));
             drawText("LEVEL COMPLETED", 2, -999999, 149, new Color((byte)128, (byte)192, (byte)255, opacity), new Color(
-                (byte)0, (byte)0, (byte)tileSize, opacity), 1f, 0, true);
+                (byte)0, (byte)0, (byte)64, opacity), 1f, 0, true);
 
             // Total Stars
             opacity = Convert.ToByte(Math.Max(Math.Min(((frameOffset - 40) * 4), 255), 0));
@@ -616,7 +615,7 @@ namespace OnARoll
             // Score
             opacity = Convert.ToByte(Math.Max(Math.Min(((frameOffset - 120) * 4), 255), 0));
             drawText("SCORE: " + score.ToString("000000"), 1, -999999, 599, new Color((byte)128, (byte)192, (byte)255, opacity), new Color(
-                (byte)0, (byte)0, (byte)tileSize, opacity), 1f, 0, true);
+                (byte)0, (byte)0, (byte)64, opacity), 1f, 0, true);
             if (frameOffset >= 550)
             {
                 // This is the final fade to black, 3 alpha per frame from frame 550. It is fully

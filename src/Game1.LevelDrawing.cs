@@ -41,7 +41,7 @@ namespace OnARoll
 			}
 			
 			// Mark all single collection tiles as used initially
-			for (int i = 0; i < pointsForEnemyKill; i++)
+			for (int i = 0; i < 100; i++)
 			{
 				// A first column of -1 marks an empty slot; any other value is used as tile
 				// coordinates, so it must lie inside the new xSize by ySize grid.
@@ -152,8 +152,8 @@ namespace OnARoll
 				if (tileSet == 0)
 				{
 					// Draw parallax panels for tileset 1 - first background layer at scale 1
-					spriteBatch.Draw(background1Left, new Rectangle((int)-scrollMapping, pointsForEnemyKill, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
-					spriteBatch.Draw(background1Right, new Rectangle((int)-scrollMapping + SW, pointsForEnemyKill, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
+					spriteBatch.Draw(background1Left, new Rectangle((int)-scrollMapping, 100, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
+					spriteBatch.Draw(background1Right, new Rectangle((int)-scrollMapping + SW, 100, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
 
 					// Second layer at a scale of 2
 					spriteBatch.Draw(background1Right, new Rectangle((int)(-scrollMapping * 2), 350, SW, SH), new Rectangle(0, 0, SW, SH), Color.White, 0, Vector2.Zero, SpriteEffects.FlipHorizontally, 0);
@@ -180,8 +180,8 @@ namespace OnARoll
 				else if (tileSet == 3)
 				{
 					// Draw parallax panels for tileset 4 - first background layer at scale 1
-					spriteBatch.Draw(background4Left, new Rectangle((int)-scrollMapping, pointsForEnemyKill, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
-					spriteBatch.Draw(background4Right, new Rectangle((int)-scrollMapping + SW, pointsForEnemyKill, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
+					spriteBatch.Draw(background4Left, new Rectangle((int)-scrollMapping, 100, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
+					spriteBatch.Draw(background4Right, new Rectangle((int)-scrollMapping + SW, 100, SW, SH), new Rectangle(0, 0, SW, SH), Color.White);
 				}
 			}
 			
@@ -215,7 +215,7 @@ namespace OnARoll
 						// Semi-static tile - e.g. sea waves
 						spriteBatch.Draw(semiStaticTiles[levelData[i, j, 0] - 198], new Vector2((i - Math.Max(levelXPos - 1, 0)) * tileSize - levelXOffset, (j - Math.Max(levelYPos - 1, 0)) * tileSize - levelYOffset), Color.White);
 					}
-					else if (levelData[i, j, 0] > 0 && levelData[i, j, 0] != pointsForEnemyKill && (levelData[i, j, 1] != 101))
+					else if (levelData[i, j, 0] > 0 && levelData[i, j, 0] != 100 && (levelData[i, j, 1] != 101))
 					{
 						// Normal tile
 						int yAdjust = 0;
@@ -315,9 +315,9 @@ namespace OnARoll
 		
 		static public void newFallingItem(int tileNumber, int xPos, int yPos, float xOffset, float yOffset, float xMove, float rotation)
 		{
-			// Only the first pointsForEnemyKill slots are searched. If none is free the new item
-			// is silently dropped.
-			for (int i = 0; i < pointsForEnemyKill; i++)
+			// Only the first 100 slots are searched. If none is free the new item is silently
+			// dropped.
+			for (int i = 0; i < 100; i++)
 			{
 				if (!fallingItems[i].inUse)
 				{
@@ -407,7 +407,7 @@ namespace OnARoll
 				byte introAlphaShadow = introAlpha;
 
 				// No shadow for first time loads
-				if (animationLoopCounter < pointsForEnemyKill)
+				if (animationLoopCounter < 100)
 				{
 					introAlphaShadow = Convert.ToByte(Math.Max(0, animationLoopCounter * 4 - 145));
 				}
@@ -463,7 +463,7 @@ namespace OnARoll
 					if (charTop != -1)
 					{
 						// Draw character
-						drawText(intro.Substring(i, 1), 2, charOffset, charTop, new Color(128, 192, 255, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), charScale, charRotation, false);
+						drawText(intro.Substring(i, 1), 2, charOffset, charTop, new Color(128, 192, 255, (int)introAlpha), new Color(0, 0, 64, (int)introAlpha), charScale, charRotation, false);
 					}
 
 					charOffset += characterWidth[(byte)intro[i] - 32];
@@ -480,9 +480,9 @@ namespace OnARoll
 				{
 					charTop = -615;
 				}
-				drawText("AREA", 1, SW - startIntroWidth - 350, charTop + 910, new Color(255 - 60, 255 - 30, 255 - 0, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), 1, 0, false);
+				drawText("AREA", 1, SW - startIntroWidth - 350, charTop + 910, new Color(195, 225, 255, (int)introAlpha), new Color(0, 0, 64, (int)introAlpha), 1, 0, false);
 				// The area number is the level's position within its group of four, 1 to 4.
-				drawText(((level - 1) % 4 + 1).ToString(), 3, SW - startIntroWidth - 195, charTop + 820, new Color(255 - 60, 255 - 30, 255 - 0, (int)introAlpha), new Color(0, 0, (byte)tileSize, (int)introAlpha), 1, 0, false);
+				drawText(((level - 1) % 4 + 1).ToString(), 3, SW - startIntroWidth - 195, charTop + 820, new Color(195, 225, 255, (int)introAlpha), new Color(0, 0, 64, (int)introAlpha), 1, 0, false);
 			}
 		}
 

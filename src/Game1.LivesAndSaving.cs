@@ -95,10 +95,10 @@ namespace OnARoll
                 drawText("x" + numberOfLives, 2, display1x + 128 + 10 * 4, Math.Min(midY - tileSize, (t - 140) * 20), Color.White, Color.Black, 1, 0, false);
             }
 
-            if (t > frameLevelStart)
+            if (t > 200)
             {
-                // After frameLevelStart, a second fade to black runs at 5 alpha per frame.
-                spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color((byte)0, (byte)0, (byte)0, (byte)Math.Min((t - frameLevelStart) * 5, 255)));
+                // After t = 200, a second fade to black runs at 5 alpha per frame.
+                spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color((byte)0, (byte)0, (byte)0, (byte)Math.Min((t - 200) * 5, 255)));
             }
         }
 
@@ -119,10 +119,7 @@ namespace OnARoll
                 // 1, and so on.
                 tileSet = (level - 1) / 4;
 
-                // pointsForEnemyKill is also used as the number of slots here and in the
-                // rising-item and collection loops, so the arrays must hold at least that many
-                // entries.
-                for (int i = 0; i < pointsForEnemyKill; i++)
+                for (int i = 0; i < 100; i++)
                 {
                     singleCollectionTiles[i, 0] = -1;
                     singleCollectionTiles[i, 1] = -1;
@@ -214,7 +211,7 @@ namespace OnARoll
             // An extra life is awarded whenever the score crosses a multiple of
             // pointsForExtraLife. If a single addition crosses two multiples, only one life is
             // given.
-            if ((int)(score / pointsForExtraLife) != (int)((score + value) / pointsForExtraLife))
+            if (score / pointsForExtraLife != (score + value) / pointsForExtraLife)
             {
                 extraLife(false);
             }
@@ -324,7 +321,7 @@ namespace OnARoll
                             // length of the value's decimal string, or Substring will throw.
                             Byte value = Convert.ToByte(risingItems[i].value.ToString().Substring(j, 1));
 
-                            spriteBatch.Draw(numbers, new Vector2(xy.X + j * 19, xy.Y), new Rectangle(value * tilesAcross, 0, tilesAcross, 26), risingItems[i].colour);
+                            spriteBatch.Draw(numbers, new Vector2(xy.X + j * 19, xy.Y), new Rectangle(value * 18, 0, 18, 26), risingItems[i].colour);
                         }
                     }
                     else
@@ -339,7 +336,7 @@ namespace OnARoll
 
         public static void newRisingItem(int xPos, int yPos, int value, Color colour)
         {
-            for (int i = 0; i < pointsForEnemyKill; i++)
+            for (int i = 0; i < 100; i++)
             {
                 // If every slot is in use, the new item is silently dropped.
                 if (!risingItems[i].inUse)
@@ -416,7 +413,7 @@ namespace OnARoll
                 {
                     if (level != 16)
                     {
-                        checkpointReached = pauseMenuTop;
+                        checkpointReached = 300;
                     }
                     gameSaveData.gameProgress = level / 4;
                 }
@@ -456,7 +453,7 @@ namespace OnARoll
             }
             else
             {
-                animationLoopCounter = pointsForEnemyKill;
+                animationLoopCounter = 100;
             }
 
             useLiveController = 0;
@@ -523,9 +520,7 @@ namespace OnARoll
 
                     if (j + 1 < ySize)
                     {
-                        // pointsForEnemyKill is compared here as a tile code. Changing that value
-                        // would change which diagonal neighbour triggers this rule.
-                        if ((levelData[i - 1, j, zIndex] == 98 || levelData[i - 1, j + 1, zIndex] == pointsForEnemyKill) && (levelData[i, j + 1, zIndex] == 98 || levelData[i, j + 1, zIndex] == 92))
+                        if ((levelData[i - 1, j, zIndex] == 98 || levelData[i - 1, j + 1, zIndex] == 100) && (levelData[i, j + 1, zIndex] == 98 || levelData[i, j + 1, zIndex] == 92))
                         {
                             switch (levelData[i, j, zIndex])
                             {
@@ -575,7 +570,7 @@ namespace OnARoll
 
                     if (j + 1 < ySize)
                     {
-                        if ((levelData[i + 1, j, zIndex] == 99 || levelData[i + 1, j + 1, zIndex] == pointsForEnemyKill) && (levelData[i, j + 1, zIndex] == 99 || levelData[i, j + 1, zIndex] == 93))
+                        if ((levelData[i + 1, j, zIndex] == 99 || levelData[i + 1, j + 1, zIndex] == 100) && (levelData[i, j + 1, zIndex] == 99 || levelData[i, j + 1, zIndex] == 93))
                         {
                             switch (levelData[i, j, zIndex])
                             {
@@ -619,7 +614,7 @@ namespace OnARoll
 
         public static void setSingleCollection(int xPos, int yPos)
         {
-            for (int i = 0; i < pointsForEnemyKill; i++)
+            for (int i = 0; i < 100; i++)
             {
                 if (singleCollectionTiles[i, 0] == -1)
                 {

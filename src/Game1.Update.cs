@@ -477,9 +477,9 @@ namespace OnARoll
                     // moving down from 4 gives 1.
                     if (paused == 0)
                     {
-                        paused = 4;
+                        paused = pauseMenuItems;
                     }
-                    else if (paused == 5)
+                    else if (paused == pauseMenuItems + 1)
                     {
                         paused = 1;
                     }
@@ -605,7 +605,7 @@ namespace OnARoll
                 {
                     updateTileState();
                     updateRestartPointState();
-                    if (animationLoopCounter == 200)
+                    if (animationLoopCounter == frameLevelStart)
                     {
                         // On frame 200 the level clock starts. Subtracting the time saved at the
                         // restart point makes a restart resume the timer instead of zeroing it.
@@ -793,7 +793,7 @@ namespace OnARoll
                     }
                     // The level time is recorded when the restart-point counter is at 50, once the
                     // level clock has started (frame 200 or later).
-                    if (restartPointCounter == 50 && animationLoopCounter >= 200)
+                    if (restartPointCounter == 50 && animationLoopCounter >= frameLevelStart)
                     {
                         restartPointTime = gameTime.TotalGameTime.Ticks - levelStartTime;
                     }
@@ -857,11 +857,11 @@ namespace OnARoll
                     {
                         // Adding 2 mod 3 steps back one with wrap-around, so moving up from 0
                         // gives 2.
-                        optionsScreenMenuSelection = (optionsScreenMenuSelection + 2) % 3;
+                        optionsScreenMenuSelection = (optionsScreenMenuSelection + 2) % totalOptions;
                     }
                     else if (movingDown(true))
                     {
-                        optionsScreenMenuSelection = (optionsScreenMenuSelection + 1) % 3;
+                        optionsScreenMenuSelection = (optionsScreenMenuSelection + 1) % totalOptions;
                     }
                     if (movingLeft(true))
                     {
@@ -869,7 +869,7 @@ namespace OnARoll
                         {
                             // Adding 11 mod 12 steps back through the 12 colours with wrap-around.
                             // For example, 0 becomes 11.
-                            gameSaveData.characterColourIndex = (gameSaveData.characterColourIndex + 11) % 12;
+                            gameSaveData.characterColourIndex = (gameSaveData.characterColourIndex + 11) % characterColours;
                         }
                         else if (optionsScreenMenuSelection == 1)
                         {
@@ -888,7 +888,7 @@ namespace OnARoll
                     {
                         if (optionsScreenMenuSelection == 0)
                         {
-                            gameSaveData.characterColourIndex = (gameSaveData.characterColourIndex + 1) % 12;
+                            gameSaveData.characterColourIndex = (gameSaveData.characterColourIndex + 1) % characterColours;
                         }
                         else if (optionsScreenMenuSelection == 1)
                         {

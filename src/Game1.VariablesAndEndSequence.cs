@@ -21,11 +21,11 @@ namespace OnARoll
         /// Each row appears to hold two values per entry for up to 100 entries.
         /// </summary>
         static int[,] singleCollectionTiles = new int[100,2];
-        static Texture2D[,] tiles = new Texture2D[4,198];
-        static Texture2D[] semiStaticTiles = new Texture2D[23];
-        static Texture2D[] staticTiles = new Texture2D[22];
-        public static Color[] staticTileColours = new Color[22];
-        static byte[] staticTileAnimationFrames = new byte[22];
+        static Texture2D[,] tiles = new Texture2D[tileSets, semiStaticTileStart];
+        static Texture2D[] semiStaticTiles = new Texture2D[tileTypes - semiStaticTileStart];
+        static Texture2D[] staticTiles = new Texture2D[staticTileTypes];
+        public static Color[] staticTileColours = new Color[staticTileTypes];
+        static byte[] staticTileAnimationFrames = new byte[staticTileTypes];
 
         public static int animationLoopCounter = -25;
         static int gameState = -1;        
@@ -68,9 +68,9 @@ namespace OnARoll
 
         public static Color[] characterSecondaryColours = new Color[characterColours]; // character colours
 
-        public static Color[] enemyPrimaryColours = new Color[6]; // character colours
+        public static Color[] enemyPrimaryColours = new Color[enemyTypes]; // character colours
 
-        public static Color[] enemySecondaryColours = new Color[6]; // character colours
+        public static Color[] enemySecondaryColours = new Color[enemyTypes]; // character colours
         #endregion
 
         #region Pause Menu Info
@@ -396,9 +396,9 @@ namespace OnARoll
 
 
 
-                        // "%mx" is a separate token from "%x". Its text depends on whether the
-                        // hidden-lives count equals characterColours.
-                        if(statsHiddenLives != characterColours)
+                        // "%mx" is a separate token from "%x". Its text depends on whether all 12
+                        // hidden lives were found.
+                        if(statsHiddenLives != 12)
                             text = text.Replace("%mx", "(can you find all 12?)");
                         else
                             text = text.Replace("%mx", "(well done, you found them all!)");

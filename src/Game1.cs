@@ -288,11 +288,10 @@ namespace OnARoll
             cloud1Top = random.Next(151);
             cloud2Top = random.Next(151);
             cloud3Top = random.Next(151);
-            // The offset comes out between -50 and 49. It uses pointsForEnemyKill (100) as the
-            // range, so changing the score for an enemy kill also moves the clouds.
-            cloud1XOffset = random.Next(pointsForEnemyKill) - 50;
-            cloud2XOffset = random.Next(pointsForEnemyKill) - 50;
-            cloud3XOffset = random.Next(pointsForEnemyKill) - 50;
+            // The offset comes out between -50 and 49.
+            cloud1XOffset = random.Next(100) - 50;
+            cloud2XOffset = random.Next(100) - 50;
+            cloud3XOffset = random.Next(100) - 50;
 
             characterPrimaryColours[0] = Color.Crimson;
             characterPrimaryColours[1] = Color.SaddleBrown;
@@ -373,7 +372,7 @@ namespace OnARoll
                         else if (tileType == 92)
                             tileNumber = 15;
                         else if (tileType == 93)
-                            tileNumber = tilesAcross;
+                            tileNumber = 18;
                         else
                             tileNumber = tileType;
                         tiles[tileSet, tileType] = Content.Load<Texture2D>("images\\tiles\\tile" + tileSet + "-" + tileNumber);

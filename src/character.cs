@@ -512,7 +512,7 @@ namespace OnARoll
                                             // Each enemy defeated in the same airborne run gives
                                             // 25 more points, capped at 400. The bonus resets once
                                             // the hero lands.
-                                            int newScore = Math.Min(100 + enemyPointsExtra, 400);
+                                            int newScore = Math.Min(Game1.pointsForEnemyKill + enemyPointsExtra, Game1.maxPointsForEnemyKill);
                                             Game1.newRisingItem(xPos + dx, yPos + dy - 1, newScore, Game1.characterSecondaryColours[Game1.gameSaveData.characterColourIndex]);
                                             Game1.addToScore(newScore);
 
