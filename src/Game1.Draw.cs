@@ -47,9 +47,9 @@ namespace OnARoll
                     if (animationCounter >= 50 && animationCounter <= 1000050)
                     {
                         //This gives the effect of the symbol spinning round once and finishing square
-                        float logoSize = (float)(Math.Min(animationCounter - 50, 50) / (25 / Math.PI));
+                        float logoRotation = (float)(Math.Min(animationCounter - 50, 50) / (25 / Math.PI));
                         //This gives the effect of the symbol growing large then shrinking down to its final size
-                        float logoRotation = (float)(Math.Sin(Math.Min(animationCounter * 2 - 100, 100) * Math.PI / 133.333333) + (1.0 - Math.Sqrt(2) / 2));
+                        float logoSize = (float)(Math.Sin(Math.Min(animationCounter * 2 - 100, 100) * Math.PI / 133.333333) + (1.0 - Math.Sqrt(2) / 2));
                         // This is the origin for the boss layers, so the scaling and spinning
                         // happen about this point and not the top-left corner.
                         Vector2 bossCentre = new Vector2(128, 128);
@@ -60,18 +60,18 @@ namespace OnARoll
                         {
                             Vector2 bossCoords = new Vector2(215 + i * 850, 300);
                             if (i == 1) bossEffects = SpriteEffects.FlipHorizontally;
-                            // logoSize goes into the rotation argument and logoRotation into the
+                            // logoRotation goes into the rotation argument and logoSize into the
                             // scale argument. Rotation is min(counter-50, 50)/(25/π), which
                             // reaches 2π at counter 100, one full turn ending square. Scale is
                             // sin(min(2·counter-100, 100)·π/133.33) + (1 - √2/2). It peaks near
                             // 1.29 at counter ~83 and settles at 0.707 + 0.293 = 1.0 from counter
                             // 100.
-                            spriteBatch.Draw(bossLayer1, bossCoords, null, characterPrimaryColours[gameSaveData.characterColourIndex], logoSize, bossCentre, logoRotation, 0, 0f);
-                            spriteBatch.Draw(characterLayer2Large, bossCoords, null, characterSecondaryColours[gameSaveData.characterColourIndex], logoSize, bossCentre, logoRotation, bossEffects, 0f);
-                            spriteBatch.Draw(bossLayer3, bossCoords, null, Color.White, logoSize, bossCentre, logoRotation, bossEffects, 0f);
+                            spriteBatch.Draw(bossLayer1, bossCoords, null, characterPrimaryColours[gameSaveData.characterColourIndex], logoRotation, bossCentre, logoSize, 0, 0f);
+                            spriteBatch.Draw(characterLayer2Large, bossCoords, null, characterSecondaryColours[gameSaveData.characterColourIndex], logoRotation, bossCentre, logoSize, bossEffects, 0f);
+                            spriteBatch.Draw(bossLayer3, bossCoords, null, Color.White, logoRotation, bossCentre, logoSize, bossEffects, 0f);
                         }
                         //Draws the game logo which spins in while growing and shrinking
-                        spriteBatch.Draw(gameLogo, new Vector2(SW / 2, 237), null, Color.White, logoSize * 2, new Vector2(227, 205), (float)Math.Pow(logoRotation, 4), 0, 0f);
+                        spriteBatch.Draw(gameLogo, new Vector2(SW / 2, 237), null, Color.White, logoRotation * 2, new Vector2(227, 205), (float)Math.Pow(logoSize, 4), 0, 0f);
                     }
                 }
             }
@@ -236,7 +236,7 @@ namespace OnARoll
             else if (gameState == 0)
             {
                 //Draws text to enter
-                byte levelMapHide;
+                byte screenDimming;
                 // Counter values above 1000050 mean the help screen is shown instead of the title
                 // menu.
                 if (animationLoopCounter <= 1000050)
@@ -247,19 +247,19 @@ namespace OnARoll
                         // The title darkens for the high-score table, from 0 at counter 575 to a
                         // cap of 220 at 630. The Max with 0 keeps earlier frames from going
                         // negative before the byte conversion.
-                        levelMapHide = Convert.ToByte(Math.Max(Math.Min((animationLoopCounter - 575) * 4, 220), 0));
+                        screenDimming = Convert.ToByte(Math.Max(Math.Min((animationLoopCounter - 575) * 4, 220), 0));
                     }
                     else if (animationLoopCounter < 1000000)
                     {
                         // The title lightens again from 220 at counter 1145 to 0 at 1200,
                         // mirroring the fade-in.
-                        levelMapHide = Convert.ToByte(Math.Max(Math.Min((1200 - animationLoopCounter) * 4, 220), 0));
+                        screenDimming = Convert.ToByte(Math.Max(Math.Min((1200 - animationLoopCounter) * 4, 220), 0));
                     }
                     else
                     {
-                        levelMapHide = 0;
+                        screenDimming = 0;
                     }
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)levelMapHide));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)screenDimming));
                     // The menu text uses 255 minus the title dimming alpha, so it fades in as the
                     // title brightens.
                     drawText("Press START to Play", 1, -999999, 440, new Color((byte)255, (byte)255, (byte)255, (byte)(255 - dimmingValue)), new Color((byte)0, (byte)0, (byte)0, (byte)(255 - dimmingValue)), 1f, 0f, false);
@@ -398,17 +398,17 @@ namespace OnARoll
                         // The help screen fades from black to a minimum at counter 1000070, then
                         // back to black after it. The product with 13 must stay within
                         // 0..255 or Convert.ToByte throws.
-                        levelMapHide = Convert.ToByte((1000070 - animationLoopCounter) * 13);
+                        screenDimming = Convert.ToByte((1000070 - animationLoopCounter) * 13);
                     }
                     else if (animationLoopCounter > 1000070)
                     {
-                        levelMapHide = Convert.ToByte((animationLoopCounter - 1000070) * 13);
+                        screenDimming = Convert.ToByte((animationLoopCounter - 1000070) * 13);
                     }
                     else
                     {
-                        levelMapHide = 0;
+                        screenDimming = 0;
                     }
-                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)levelMapHide));
+                    spriteBatch.Draw(whiteScreen, Vector2.Zero, new Color(0, 0, 0, (int)screenDimming));
                 }
             }
             else if (gameState == 1)
@@ -474,17 +474,17 @@ namespace OnARoll
             {
                 //Draw the game over screen if all lives have been lost
                 spriteBatch.Draw(whiteScreen, Vector2.Zero, Color.Black);
-                Vector2 bossCoords = new Vector2(SW / 2, SH / 2);
-                Vector2 bossCentre = new Vector2(32, 32);
+                Vector2 figureCoords = new Vector2(SW / 2, SH / 2);
+                Vector2 figureCentre = new Vector2(32, 32);
                 // Integer division makes the game-over figure fade 1 alpha step every two frames,
                 // reaching its cap of 32 at counter 64. The outline below uses twice this value.
                 dimmingValue = Convert.ToByte(Math.Min(animationLoopCounter / 2, 32));
                 //The character's base layer fading in
-                spriteBatch.Draw(characterLayer1, bossCoords, null, new Color((byte)64, (byte)64, (byte)64, dimmingValue), 0, bossCentre, 10f, 0, 0f);
+                spriteBatch.Draw(characterLayer1, figureCoords, null, new Color((byte)64, (byte)64, (byte)64, dimmingValue), 0, figureCentre, 10f, 0, 0f);
                 //The grey overlay
-                spriteBatch.Draw(characterLayer2, bossCoords, null, new Color(192, 192, 192, (int)dimmingValue), 0, bossCentre, 10f, 0, 0f);
+                spriteBatch.Draw(characterLayer2, figureCoords, null, new Color(192, 192, 192, (int)dimmingValue), 0, figureCentre, 10f, 0, 0f);
                 //The white outline
-                spriteBatch.Draw(characterLayer3, bossCoords, null, new Color((byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)255), 0, bossCentre, 10f, 0, 0f);
+                spriteBatch.Draw(characterLayer3, figureCoords, null, new Color((byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)(dimmingValue * 2), (byte)255), 0, figureCentre, 10f, 0, 0f);
                 //Drawing the Game Over text that swirls in straight ahead then slows to a stop with a jump from large to small
                 int gameOverLoc = -999999 - (Math.Min(Math.Max(animationLoopCounter - 180, 0), 90));
                 // Scale is |sin(t/20)|·t/158 and rotation is t·4π/158, with t = min(counter, 158).

@@ -267,7 +267,7 @@ namespace OnARoll
             }
             // This is 1/sqrt(2), about 0.7071. Subtracting it shifts the cosine and sine curves so
             // that the segments meet at the phase boundaries.
-            float zeroPointSevenZeroSevenOne = 1 / (float)Math.Sqrt(2);
+            float inverseRootTwo = 1 / (float)Math.Sqrt(2);
             // fallThrough[94, y] holds the per-column vertical offset of the moving platform for
             // collision, recomputed each frame from the same 192-frame cycle as the drawing. Each
             // 32-frame phase uses a curve or a line.
@@ -275,7 +275,7 @@ namespace OnARoll
             {
                 if (animationLoopCounter % 192 < 32)
                 {
-                    character.fallThrough[94, y] = Convert.ToInt16((-Math.Cos(((animationLoopCounter % 192) / 128f) * Math.PI) - zeroPointSevenZeroSevenOne) * 64 * 2 + 278);
+                    character.fallThrough[94, y] = Convert.ToInt16((-Math.Cos(((animationLoopCounter % 192) / 128f) * Math.PI) - inverseRootTwo) * 64 * 2 + 278);
                 }
                 else if (animationLoopCounter % 192 < 64)
                 {
@@ -285,11 +285,11 @@ namespace OnARoll
                 }
                 else if (animationLoopCounter % 192 < 96)
                 {
-                    character.fallThrough[94, y] = Convert.ToInt16((Math.Sin((((animationLoopCounter % 192) - 32) / 128f) * Math.PI) - zeroPointSevenZeroSevenOne) * 64 * 2 + 32);
+                    character.fallThrough[94, y] = Convert.ToInt16((Math.Sin((((animationLoopCounter % 192) - 32) / 128f) * Math.PI) - inverseRootTwo) * 64 * 2 + 32);
                 }
                 else if (animationLoopCounter % 192 < 128)
                 {
-                    character.fallThrough[94, y] = Convert.ToInt16((Math.Cos((((animationLoopCounter % 192) - 96) / 128f) * Math.PI) - zeroPointSevenZeroSevenOne) * 64 * 2 - 32);
+                    character.fallThrough[94, y] = Convert.ToInt16((Math.Cos((((animationLoopCounter % 192) - 96) / 128f) * Math.PI) - inverseRootTwo) * 64 * 2 - 32);
                 }
                 else if (animationLoopCounter % 192 < 160)
                 {
@@ -299,7 +299,7 @@ namespace OnARoll
                 }
                 else
                 {
-                    character.fallThrough[94, y] = Convert.ToInt16((-Math.Sin((((animationLoopCounter % 192) - 128) / 128f) * Math.PI) - zeroPointSevenZeroSevenOne) * 64 * 2 + 214);
+                    character.fallThrough[94, y] = Convert.ToInt16((-Math.Sin((((animationLoopCounter % 192) - 128) / 128f) * Math.PI) - inverseRootTwo) * 64 * 2 + 214);
                 }
                 // The opposite-phase platform uses the complement, tileSize minus the 94 value,
                 // matching the inverted offset used when drawing 95.
@@ -325,11 +325,11 @@ namespace OnARoll
                     * 8), 0));
             }
 
-            int hours, minutes;
+            int minutes, seconds;
             if (animationLoopCounter < frameLevelStart)
             {
-                hours = 0;
                 minutes = 0;
+                seconds = 0;
             }
             else
             {
@@ -347,14 +347,14 @@ namespace OnARoll
                 // Times are in 100 ns ticks, 10,000,000 per second. Dividing by 600,000,000 gives
                 // whole minutes, and the second line gives seconds within the minute. For example,
                 // 754,000,000 ticks gives 1 and 15, shown as "1:15".
-                hours = (int)(timeDifference / 600000000);
-                minutes = (int)(timeDifference / 10000000) % 60;
+                minutes = (int)(timeDifference / 600000000);
+                seconds = (int)(timeDifference / 10000000) % 60;
             }
 
             if (animationLoopCounter >= frameLevelStart)
             {
                 drawText("SCORE: " + score.ToString("000000") + "     STARS: " + displayStars.ToString("000") +
-                    "      TIME: " + hours + ":" + minutes.ToString("00"), 0, -999999,
+                    "      TIME: " + minutes + ":" + seconds.ToString("00"), 0, -999999,
                     GraphicsDevice.Viewport.TitleSafeArea.Top, new Color((byte)255, (byte)255, (byte)255, opacity),
                     new Color((byte)0, (byte)0, (byte)0, opacity), 1f, 0, false);
             }

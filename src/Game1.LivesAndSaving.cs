@@ -67,32 +67,32 @@ namespace OnARoll
 
                 // The lives icon is placed left of centre by the width of the "x" + lives text
                 // plus 20 px, so that icon and count sit roughly centred.
-                int display1x = midX - (int)largeFont.MeasureString("x" + lives).X - 10 * 2;
+                int livesIconX = midX - (int)largeFont.MeasureString("x" + lives).X - 20;
 
                 if (cheatCharacter == 0)
                 {
-                    spriteBatch.Draw(characterLayer1, new Vector2(display1x, midY - tileSize), null, characterPrimaryColours[gameSaveData.characterColourIndex], 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
-                    spriteBatch.Draw(characterLayer2, new Vector2(display1x, midY - tileSize), null, characterSecondaryColours[gameSaveData.characterColourIndex], 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
-                    spriteBatch.Draw(characterLayer3, new Vector2(display1x, midY - tileSize), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(characterLayer1, new Vector2(livesIconX, midY - tileSize), null, characterPrimaryColours[gameSaveData.characterColourIndex], 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(characterLayer2, new Vector2(livesIconX, midY - tileSize), null, characterSecondaryColours[gameSaveData.characterColourIndex], 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(characterLayer3, new Vector2(livesIconX, midY - tileSize), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
                 }
                 else if (cheatCharacter == 1)
                 {
-                    spriteBatch.Draw(joey, new Vector2(display1x, midY - 87), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(joey, new Vector2(livesIconX, midY - 87), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
                 }
                 else if (cheatCharacter == 2)
                 {
-                    spriteBatch.Draw(sauber, new Vector2(display1x, midY - 79), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(sauber, new Vector2(livesIconX, midY - 79), null, Color.White, 0f, Vector2.Zero, 2, SpriteEffects.None, 0f);
                 }
 
                 // The old count holds at its row until (t - 110)*20 overtakes it, then slides down
                 // off the screen.
-                drawText("x" + lives, 2, display1x + 128 + 10 * 4, Math.Max(midY - tileSize, (t - 110) * 20), Color.White, Color.Black, 1, 0, false);
+                drawText("x" + lives, 2, livesIconX + 128 + 40, Math.Max(midY - tileSize, (t - 110) * 20), Color.White, Color.Black, 1, 0, false);
 
                 int numberOfLives = infiniteLives ? lives : lives - 1;
 
                 // The new count drops in from above and is clamped at the same row. With infinite
                 // lives it shows the same number as the old count.
-                drawText("x" + numberOfLives, 2, display1x + 128 + 10 * 4, Math.Min(midY - tileSize, (t - 140) * 20), Color.White, Color.Black, 1, 0, false);
+                drawText("x" + numberOfLives, 2, livesIconX + 128 + 40, Math.Min(midY - tileSize, (t - 140) * 20), Color.White, Color.Black, 1, 0, false);
             }
 
             if (t > 200)
@@ -863,13 +863,13 @@ namespace OnARoll
                 gameSaveData.hsDateTimes[newIndex] = System.DateTime.Now;
                 gameSaveData.hsColours[newIndex] = gameSaveData.characterColourIndex;
 
-                String guide = "";
+                String gamertag = "";
 
                 for (int i = 0; i < Gamer.SignedInGamers.Count; i++)
                 {
                     if (playerIndexToInt(Gamer.SignedInGamers[i].PlayerIndex) == thisPlayerIndex)
                     {
-                        guide = Gamer.SignedInGamers[i].Gamertag;
+                        gamertag = Gamer.SignedInGamers[i].Gamertag;
                         break;
                     }
                 }
@@ -877,7 +877,7 @@ namespace OnARoll
                 // If the current player is not a signed-in gamer, the name comes later from the
                 // on-screen keyboard. highScoreIndex records which row that keyboard result will
                 // fill.
-                if (guide == "")
+                if (gamertag == "")
                 {
                     highScoreIndex = newIndex;
                     String title = "You have achieved a high score!";
@@ -901,7 +901,7 @@ namespace OnARoll
                 }
                 else
                 {
-                    gameSaveData.hsNames[newIndex] = guide;
+                    gameSaveData.hsNames[newIndex] = gamertag;
                 }
             }
         }

@@ -207,8 +207,8 @@ namespace OnARoll
                 fallingItems[fallingItemCounter] = new fallingItem();
 
             //Rising Items
-            for (int risingItemCunter = 0; risingItemCunter < risingItems.Length; risingItemCunter++)
-                risingItems[risingItemCunter] = new risingItem();
+            for (int risingItemCounter = 0; risingItemCounter < risingItems.Length; risingItemCounter++)
+                risingItems[risingItemCounter] = new risingItem();
 
             //Characters
             for (int enemyCounter = 0; enemyCounter < enemies.Length; enemyCounter++)

@@ -63,8 +63,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 3;
                     totalHits = 16;
-                    primary = new Color( Game1.enemyPrimaryColours[3 + 1].R, Game1.enemyPrimaryColours[3 + 1].G, Game1.enemyPrimaryColours[3 + 1].B, ( byte )0 );
-                    secondary = new Color( Game1.enemySecondaryColours[3 + 1].R, Game1.enemySecondaryColours[3 + 1].G, Game1.enemySecondaryColours[3 + 1].B, ( byte )0 );
+                    primary = new Color( Game1.enemyPrimaryColours[4].R, Game1.enemyPrimaryColours[4].G, Game1.enemyPrimaryColours[4].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[4].R, Game1.enemySecondaryColours[4].G, Game1.enemySecondaryColours[4].B, ( byte )0 );
                     break;
                 case 16:
                     xPos = 90;
@@ -73,8 +73,8 @@ namespace OnARoll {
                     yOffset = 32;
                     bossType = 4;
                     totalHits = 24;
-                    primary = new Color( Game1.enemyPrimaryColours[4 + 1].R, Game1.enemyPrimaryColours[4 + 1].G, Game1.enemyPrimaryColours[4 + 1].B, ( byte )0 );
-                    secondary = new Color( Game1.enemySecondaryColours[4 + 1].R, Game1.enemySecondaryColours[4 + 1].G, Game1.enemySecondaryColours[4 + 1].B, ( byte )0 );
+                    primary = new Color( Game1.enemyPrimaryColours[5].R, Game1.enemyPrimaryColours[5].G, Game1.enemyPrimaryColours[5].B, ( byte )0 );
+                    secondary = new Color( Game1.enemySecondaryColours[5].R, Game1.enemySecondaryColours[5].G, Game1.enemySecondaryColours[5].B, ( byte )0 );
                     xMove = 1;
                     yMove = -1;
                     break;
@@ -113,7 +113,7 @@ namespace OnARoll {
                     // An airborne character within 160 scores a hit. Types above 1 can only be hit
                     // in the first 192 frames of every 256, for example counter 300 gives 44,
                     // which can be hit, and counter 460 gives 204, which cannot.
-                    if ( characterInAir && ( bossType == 1 || animationLoopCounter % ( 128 * 2 ) < 128 + 64 ) ) {
+                    if ( characterInAir && ( bossType == 1 || animationLoopCounter % 256 < 192 ) ) {
                         bossAttacking = 2;
                     }
                     else {
@@ -157,7 +157,7 @@ namespace OnARoll {
                     yOffset = ( float )-Math.Abs( Math.Sin( xOffset * Math.PI / 256 ) * 300 ) + 32;
                     // Type 2 moves left in the first and last quarters of each 512-frame cycle and
                     // right in the middle half, so the net drift over a cycle is zero.
-                    if ( animationLoopCounter % ( 128 * 4 ) < 128 || animationLoopCounter % ( 128 * 4 ) >= 128 * 3 ) {
+                    if ( animationLoopCounter % 512 < 128 || animationLoopCounter % 512 >= 384 ) {
                         xOffset -= 4;
                         rotation -= 0.1f;
                     }
@@ -170,19 +170,19 @@ namespace OnARoll {
                     // These are the pixel distances to the character, using 64 pixels per tile.
                     float X = ( charXPos - xPos ) * 64 + ( int )charXOffset - ( int )xOffset;
                     float Y = ( charYPos - yPos ) * 64 + ( int )charYOffset - ( int )yOffset;
-                    int size;
+                    int chaseDirection;
                     // For 64 frames around the middle of each 256-frame cycle the horizontal chase
                     // reverses, so the boss backs away instead of homing in.
-                    if ( Game1.animationLoopCounter % ( 128 * 2 ) >= 128 - 32 && Game1.animationLoopCounter % ( 128 * 2 ) < 128 + 32 ) {
-                        size = -1;
+                    if ( Game1.animationLoopCounter % 256 >= 96 && Game1.animationLoopCounter % 256 < 160 ) {
+                        chaseDirection = -1;
                     }
                     else {
-                        size = 1;
+                        chaseDirection = 1;
                     }
                     // The dominant axis moves 5 per frame and the other axis moves in proportion.
                     // The zero check avoids dividing by zero when the two are level.
-                    if ( Math.Abs( X ) > Math.Abs( Y ) ) { if ( X != 0 ) { xOffset += Math.Sign( X ) * 5 * size; yOffset += Math.Abs( Y ) / Math.Abs( X ) * Math.Sign( Y ) * 5; } }
-                    else { if ( Y != 0 ) { xOffset += Math.Abs( X ) / Math.Abs( Y ) * Math.Sign( X ) * 5 * size; yOffset += Math.Sign( Y ) * 5; } }
+                    if ( Math.Abs( X ) > Math.Abs( Y ) ) { if ( X != 0 ) { xOffset += Math.Sign( X ) * 5 * chaseDirection; yOffset += Math.Abs( Y ) / Math.Abs( X ) * Math.Sign( Y ) * 5; } }
+                    else { if ( Y != 0 ) { xOffset += Math.Abs( X ) / Math.Abs( Y ) * Math.Sign( X ) * 5 * chaseDirection; yOffset += Math.Sign( Y ) * 5; } }
                     rotation += 0.1f;
                 }
                 else if ( bossType == 4 ) {
@@ -194,10 +194,10 @@ namespace OnARoll {
                     // Type 4 bounces inside a box running from yOffset −256 to 32 and from xOffset
                     // 0 to 1024, measured in pixels from its start tile. Its offsets are never
                     // folded into the tile position.
-                    if ( ( yMove < 0 && yOffset <= -128 * 2 ) || ( yMove > 0 && yOffset >= 64 / 2 ) ) {
+                    if ( ( yMove < 0 && yOffset <= -256 ) || ( yMove > 0 && yOffset >= 32 ) ) {
                         yMove = -yMove;
                     }
-                    if ( ( xMove < 0 && xOffset <= 0 ) || ( xMove > 0 && xOffset >= 64 * 16 ) ) {
+                    if ( ( xMove < 0 && xOffset <= 0 ) || ( xMove > 0 && xOffset >= 1024 ) ) {
                         xMove = -xMove;
                     }
                     rotation += 0.02f * speedModifier;

@@ -136,7 +136,7 @@ namespace OnARoll
                         else if (i == 198)
                         {
                             // Flat surface at y = 48, lower than the normal floor at 32.
-                            fallThrough[i, j] = Convert.ToInt16(32 + 16);
+                            fallThrough[i, j] = Convert.ToInt16(48);
                         }
                         else if (i == 199)
                         {
@@ -244,11 +244,11 @@ namespace OnARoll
             // 64 is the one-tile margin the view keeps while it scrolls. At the left or top edge
             // the margin is dropped. At the right or bottom edge a full tile is added, because the
             // camera stops at xSize - 21 and ySize - 11.
-            int c1 = 64, c2 = 64;
-            if (Game1.levelXPos == 0) c1 = (int)xOffset;
-            else if (Game1.levelXPos == Game1.xSize - 21) c1 = (int)xOffset + 64;
-            if (Game1.levelYPos == 0) c2 = (int)yOffset;
-            else if (Game1.levelYPos == Game1.ySize - 11) c2 = (int)yOffset + 64;
+            int xMargin = 64, yMargin = 64;
+            if (Game1.levelXPos == 0) xMargin = (int)xOffset;
+            else if (Game1.levelXPos == Game1.xSize - 21) xMargin = (int)xOffset + 64;
+            if (Game1.levelYPos == 0) yMargin = (int)yOffset;
+            else if (Game1.levelYPos == Game1.ySize - 11) yMargin = (int)yOffset + 64;
 
             short signChar;
             if (characterUpsideDown) signChar = -1;
@@ -257,16 +257,16 @@ namespace OnARoll
             // Averages the last few angles to smooth rotation. The number averaged goes from 10
             // when still down to 1 at terminal speed. For example, at speed 15 it is (30 - 15) /
             // 30 * 10 = 5 angles.
-            int v = (int)(((terminalVelocity - Math.Abs(characterSpeed)) / terminalVelocity) * 10);
-            float ca = 0;
-            for (int i = 0; i < Math.Max(v, 1); i++)
+            int anglesAveraged = (int)(((terminalVelocity - Math.Abs(characterSpeed)) / terminalVelocity) * 10);
+            float averageAngle = 0;
+            for (int i = 0; i < Math.Max(anglesAveraged, 1); i++)
             {
-                ca += previousAngles[i];
+                averageAngle += previousAngles[i];
             }
-            ca /= Math.Max(v, 1);
+            averageAngle /= Math.Max(anglesAveraged, 1);
             // Moves the drawn position 32 pixels along the surface normal, so the 64-pixel sprite
             // sits on the surface instead of being centred on it.
-            return new Vector2(xPos * 64 + c1 - Game1.levelXPos * 64 + (float)(Math.Sin(ca) * 32 * signChar), yPos * 64 + c2 - Game1.levelYPos * 64 - (float)(Math.Cos(ca) * 32 * signChar));
+            return new Vector2(xPos * 64 + xMargin - Game1.levelXPos * 64 + (float)(Math.Sin(averageAngle) * 32 * signChar), yPos * 64 + yMargin - Game1.levelYPos * 64 - (float)(Math.Cos(averageAngle) * 32 * signChar));
         }
 
         public void updateCharacter()
@@ -363,7 +363,7 @@ namespace OnARoll
             if (Game1.levelYPos == Game1.ySize - 11) effectiveLevelYOffset = 0;
             else if (Game1.levelYPos > 0) effectiveLevelYOffset = (int)yOffset;
 
-            bool noEnemyTouched = false;
+            bool enemyTouched = false;
 
             for (int dx = -1; dx <= 1; dx++)
             {
@@ -496,7 +496,7 @@ namespace OnARoll
 
                         // At most one enemy interaction happens per frame: one kill or one hit.
                         // This stops a single contact from also damaging the hero.
-                        if (!noEnemyTouched)
+                        if (!enemyTouched)
                         {
                             for (int c = 0; c < Game1.enemies.Length; c++)
                             {
@@ -532,14 +532,14 @@ namespace OnARoll
                                                 characterCollidedWithCeiling = 999;
                                             }
 
-                                            noEnemyTouched = true;
+                                            enemyTouched = true;
                                             Game1.enemyHitSound.Play(Game1.gameSaveData.soundEffectsVolume / 10f, 0, 0);
                                             break;
                                         }
                                         else
                                         {
                                             characterHit(false);
-                                            noEnemyTouched = true;
+                                            enemyTouched = true;
                                             break;
                                         }
                                     }

@@ -94,13 +94,13 @@ namespace OnARoll {
                     xMove = 0;
                     yMove = 0;
                 }
-                else if ( Game1.animationLoopCounter % 128 == 128 / 2 ) {
+                else if ( Game1.animationLoopCounter % 128 == 64 ) {
                     float X = ( charXPos - xPos ) * 64 + ( int )charXOffset - ( int )xOffset;
                     float Y = ( charYPos - yPos ) * 64 + ( int )charYOffset - ( int )yOffset;
                     if ( Math.Abs( X ) > Math.Abs( Y ) ) { if ( X != 0 ) { xMove = Math.Sign( X ) * enemyParameter * 2; yMove = ( ( float )Math.Abs( Y ) / Math.Abs( X ) ) * enemyParameter * Math.Sign( Y ) * 2; } }
                     else { if ( Y != 0 ) { xMove = ( ( float )Math.Abs( X ) / Math.Abs( Y ) ) * enemyParameter * Math.Sign( X ) * 2; yMove = enemyParameter * Math.Sign( Y ) * 2; } }
                 }
-                else if ( Game1.animationLoopCounter % 128 == 128 * 3 / 4 ) {
+                else if ( Game1.animationLoopCounter % 128 == 96 ) {
                     xMove = -xMove;
                     yMove = -yMove;
                 }
@@ -165,7 +165,7 @@ namespace OnARoll {
                 yPos--;
             }
 
-            if ( enemyType == 2 || enemyType == 4 ) { rotation += ( Math.Abs( xMove ) + Math.Abs( yMove ) ) / ( 35 * 2 ); }
+            if ( enemyType == 2 || enemyType == 4 ) { rotation += ( Math.Abs( xMove ) + Math.Abs( yMove ) ) / 70; }
             else { rotation += xMove / 35f; }
             // Rotation is kept in the range 0 to 2π.
             while ( rotation > Math.PI * 2 ) { rotation -= ( float )Math.PI * 2; }

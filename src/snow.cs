@@ -13,7 +13,7 @@ namespace OnARoll {
         public snow( int Y ) {
             X = Game1.random.Next( Game1.SW );
             this.Y = Y;
-            colour = new Color( 255, 255, 255, ( int )Game1.random.Next( 256 ) );
+            colour = new Color( 255, 255, 255, Game1.random.Next( 256 ) );
             scale = ( float )Game1.random.NextDouble();
             xMove = ( float )( Game1.random.NextDouble() * 6 ) - 3;
         }
@@ -38,7 +38,7 @@ namespace OnARoll {
                 newFlake = true;
             }
             if ( newFlake ) {
-                colour = new Color( 255, 255, 255, ( int )Game1.random.Next( 256 ) );
+                colour = new Color( 255, 255, 255, Game1.random.Next( 256 ) );
                 scale = ( float )Game1.random.NextDouble();
                 xMove = ( float )( Game1.random.NextDouble() * 6 ) - 3;
             }
