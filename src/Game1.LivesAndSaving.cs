@@ -886,16 +886,16 @@ namespace OnARoll
                     switch (thisPlayerIndex)
                     {
                         case 0:
-                            Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(PlayerIndex.One, title, description, "", setHighScoreName, null);
+                            Guide.BeginShowKeyboardInput(PlayerIndex.One, title, description, "", setHighScoreName, null);
                             break;
                         case 1:
-                            Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(PlayerIndex.Two, title, description, "", setHighScoreName, null);
+                            Guide.BeginShowKeyboardInput(PlayerIndex.Two, title, description, "", setHighScoreName, null);
                             break;
                         case 2:
-                            Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(PlayerIndex.Three, title, description, "", setHighScoreName, null);
+                            Guide.BeginShowKeyboardInput(PlayerIndex.Three, title, description, "", setHighScoreName, null);
                             break;
                         case 3:
-                            Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(PlayerIndex.Four, title, description, "", setHighScoreName, null);
+                            Guide.BeginShowKeyboardInput(PlayerIndex.Four, title, description, "", setHighScoreName, null);
                             break;
                     }
                 }
@@ -923,7 +923,7 @@ namespace OnARoll
 
         private void setHighScoreName(IAsyncResult result)
         {
-            String input = Microsoft.Xna.Framework.GamerServices.Guide.EndShowKeyboardInput(result);
+            String input = Guide.EndShowKeyboardInput(result);
 
             if (input != null)
             {

@@ -183,7 +183,7 @@ namespace OnARoll
 
             // The Guide and the storage device selection depend on the gamer services component
             // being registered.
-            Components.Add(new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent(this));
+            Components.Add(new GamerServicesComponent(this));
 
             // SW and SH are static so that other code can read the screen size. The back buffer
             // size has to be set before the graphics device is created, which is why it is done in
