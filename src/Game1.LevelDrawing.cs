@@ -147,7 +147,7 @@ namespace OnARoll
 				}
 				
 				// Scaled Background
-				float scrollMapping = (Math.Max(levelXPos - 1, 0) + levelXOffset / 64.0f) * SW / (xSize - tilesAcross);
+				float scrollMapping = (Math.Max(levelXPos - 1, 0) + levelXOffset / tileSize) * SW / (xSize - tilesAcross);
 
 				if (tileSet == 0)
 				{
