@@ -60,7 +60,7 @@ namespace OnARoll
             // frames end, during the level-end or life-lost sequences, or on level 17.
             if (gameState == 1 && paused == 0 && animationLoopCounter >= frameLevelStart && c.characterLevelEnd == 0 && c.characterLoseLife == 0 && level != 17)
             {
-                if (!base.IsActive)
+                if (!IsActive)
                     pauseGame(gameTime);
                 // If the active player's pad is unplugged, the game pauses with a message. It
                 // still calls base.Update before returning so the framework keeps running.
@@ -74,7 +74,7 @@ namespace OnARoll
             }
             // While the window is inactive, everything below is frozen. Only input polling, rumble
             // and the pause above run.
-            if (!base.IsActive)
+            if (!IsActive)
             {
                 base.Update(gameTime);
                 return;
@@ -139,7 +139,7 @@ namespace OnARoll
                 else if (stateB(true))
                 {
                     saveGameData();
-                    base.Exit();
+                    Exit();
                 }
                 // This runs every frame whatever was pressed above. Once the game is no longer in
                 // trial mode, it leaves this screen and goes to the next level.
@@ -204,7 +204,7 @@ namespace OnARoll
                 }
                 else if (stateX(true) || stateBack(true))
                 {
-                    base.Exit();
+                    Exit();
                 }
                 return;
             }
@@ -227,7 +227,7 @@ namespace OnARoll
                 }
                 else if (stateY(true) || stateBack(true))
                 {
-                    base.Exit();
+                    Exit();
                 }
                 return;
             }
@@ -244,7 +244,7 @@ namespace OnARoll
                 }
                 else if (stateX(true) || stateBack(true))
                 {
-                    base.Exit();
+                    Exit();
                 }
                 return;
             }
@@ -286,7 +286,7 @@ namespace OnARoll
                 saveOperation--;
                 if (saveOperation == 100)
                 {
-                    base.Exit();
+                    Exit();
                 }
                 return;
             }
